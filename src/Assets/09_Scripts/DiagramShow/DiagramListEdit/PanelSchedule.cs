@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+namespace Lorleria.DiagramShow.DiagramListEdit
+{
+    public class PanelSchedule : MonoBehaviour
+    {
+        public Button btnAll;
+
+        public LoopScrollRectCtrl scrollRectCtrl;
+    }
+
+}

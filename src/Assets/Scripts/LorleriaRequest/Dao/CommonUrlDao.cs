@@ -1,0 +1,11 @@
+using System;
+
+namespace Lorleria.Http
+{
+    [Serializable]
+    public class CommonUrlDao : JsonDao
+    {
+        public string manual;
+
+    }
+}

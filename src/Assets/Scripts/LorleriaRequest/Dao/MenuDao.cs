@@ -1,0 +1,9 @@
+using System;
+namespace Lorleria.Http
+{
+    [Serializable]
+    public class MenuDao : JsonDao
+    {
+        public MenuListItemDao[] list;
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using BestHTTP.SignalRCore.Messages;
+using UnityEngine;
+
+namespace Diagram.Match {
+	public class MatchSetObject : MonoBehaviour {
+		public List<MatchItemSet> setItems = new List<MatchItemSet>();
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Lorleria.QuizDiagram {
+    public class LayoutVocaStep : MonoBehaviour {
+        public VocaStepInfo[] VocaStepInfos;
+    }
+}
