@@ -83,7 +83,7 @@ namespace Diagram
                                 selectedTextBox.linkVocaItem.wrongCnt++;
                             ReturnWordData();
                         }
-                    }, is_target_quiz: 37);
+                    }, _maxNumWordCharacter: 37);
                 }
                 else
                 {
@@ -446,7 +446,7 @@ namespace Diagram
                             _item.wrongCnt++;
                             ReturnWordData();
                         }
-                    }, is_target_quiz: 37);
+                    }, _maxNumWordCharacter: 37);
                 }
                 else
                 {

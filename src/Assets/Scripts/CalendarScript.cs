@@ -129,7 +129,7 @@ public class CalendarScript : MonoBehaviour
 			scheduleItem2.week.GetComponent<CanvasGroup>().alpha = ((!scheduleItem2.objLock.activeSelf) ? 1f : 0.5f);
 			scheduleItem2.transform.SetSiblingIndex(_scheduleIdx);
 			scheduleItem2.week.textWeekNo.text = string.Format("Week {0}", _scheduleIdx + 1);
-			scheduleItem2.week.SetActiveWeek(valueToSet: false);
+			scheduleItem2.week.SetActiveWeek(_bIsActive: false);
 			num4 = 0;
 			BookItem[] books = scheduleItem2.books;
 			for (int j = 0; j < books.Length; j++)
@@ -140,7 +140,7 @@ public class CalendarScript : MonoBehaviour
 					_bookItem.objContainer.SetActive(value: true);
 					_bookItem.objContainer.GetComponent<CanvasGroup>().alpha = ((!scheduleItem2.objLock.activeSelf) ? 1f : 0.5f);
 					_bookItem.daoBookData = calenderSchedule.bookList[num4];
-					_bookItem.SetBookData(_bookItem.daoBookData, bEnableCompleteObj: false);
+					_bookItem.SetBookData(_bookItem.daoBookData, _bIsShowBtns: false);
 					_bookItem.imageLoader.GetComponent<Button>().onClick.RemoveAllListeners();
 					_bookItem.imageLoader.GetComponent<Button>().onClick.AddListener(delegate
 					{

@@ -302,7 +302,7 @@ namespace Lorleria.Http
                 }
 
                 
-                if (null != callbackErrRes)
+                if (null != callbackErrRes && (req.State != HTTPRequestStates.Finished || res == null || res.StatusCode != 200))
                 {
                     callbackErrRes(req, res);
                 }

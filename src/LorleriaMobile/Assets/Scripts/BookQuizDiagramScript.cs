@@ -22,7 +22,7 @@ namespace Lorleria
     [SerializeField]
     private GameObject objQuizDiagramContainer;
     [SerializeField]
-    private FrameBookInfo frameBookInfo;
+    private QuizDiagram.FrameBookInfo frameBookInfo;
 
     [SerializeField]
     private TextMeshProUGUI[] introQuestionsInfo;

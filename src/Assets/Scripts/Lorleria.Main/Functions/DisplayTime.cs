@@ -1,0 +1,17 @@
+using TMPro;
+using UnityEngine;
+
+namespace Lorleria
+{
+    // shows a number of seconds as h:mm:ss (m:ss under an hour)
+    public class DisplayTime : MonoBehaviour
+    {
+        public TextMeshProUGUI textTime;
+
+        public void SetTime(int _seconds)
+        {
+            int h = _seconds / 3600, m = _seconds / 60 % 60, s = _seconds % 60;
+            textTime.text = h > 0 ? $"{h}:{m:00}:{s:00}" : $"{m}:{s:00}";
+        }
+    }
+}
