@@ -149,7 +149,7 @@ namespace Lorleria.Server
                 var b = OwnedBook(u, Int(req, "diagramIndex") ?? 0);
                 DiagramOf(b);
                 foreach (var r in u.State.runs.Where(r => !r.quiz && r.book == b.idx && !r.ended)) { r.ended = true; r.end = DateTime.Now; }
-                var run = new Run { idx = NextId(), book = b.idx };
+                var run = new Study { idx = NextId(), book = b.idx };
                 u.State.runs.Add(run);
                 return new { diagram = new { studyIndex = run.idx } };
             });
@@ -157,17 +157,17 @@ namespace Lorleria.Server
             Map("urlBookStemDiagramAnswer", (req, u) =>
             {
                 var q = req["diagram"];
-                var run = u.State.Open(false, Int(q, "studyIndex") ?? 0) ?? throw new ApiError("060002", "This diagram was not started.");
+                var run = u.State.OpenStudy(false, Int(q, "studyIndex") ?? 0) ?? throw new ApiError("060002", "This diagram was not started.");
                 var word = (Str(q, "word") ?? "").Trim();
                 if (!Asked(DiagramOf(FindBook(run.book))).Any(a => a.word.Equals(word, StringComparison.OrdinalIgnoreCase)))
                     throw new ApiError("060003", "This word is not in the diagram.");
-                run.answers.Add(new Answer { value = word, wrongCount = Math.Max(0, Int(q, "wrongCount") ?? 0), studySec = Math.Max(0, Int(q, "studySec") ?? 0) });
+                run.answers.Add(new StudyAnswer { value = word, wrongCount = Math.Max(0, Int(q, "wrongCount") ?? 0), studySec = Math.Max(0, Int(q, "studySec") ?? 0) });
                 return new { };
             });
 
             Map("urlBookStemDiagramEnd", (req, u) =>
             {
-                var run = u.State.Open(false, Int(req, "diagram", "studyIndex") ?? 0) ?? throw new ApiError("060002", "This diagram was not started.");
+                var run = u.State.OpenStudy(false, Int(req, "diagram", "studyIndex") ?? 0) ?? throw new ApiError("060002", "This diagram was not started.");
                 run.ended = true;
                 run.end = DateTime.Now;
                 run.studySec = Int(req, "diagram", "studySec") is int sec && sec > 0 ? sec : (int)(run.end - run.start).TotalSeconds;

@@ -8,16 +8,16 @@ using Newtonsoft.Json.Linq;
 namespace Lorleria.Server
 {
     /// <summary>One quiz or diagram session of a user on a book (quizIndex / studyIndex = idx).</summary>
-    public partial class Run
+    public partial class Study
     {
         public int idx, book;
         public bool quiz, ended;
         public DateTime start = DateTime.Now, end;
         public int studySec;
-        public List<Answer> answers = new List<Answer>();
+        public List<StudyAnswer> answers = new List<StudyAnswer>();
     }
 
-    public partial class Answer
+    public partial class StudyAnswer
     {
         public int question, item, wrongCount, studySec;
         public string value;
@@ -25,8 +25,8 @@ namespace Lorleria.Server
 
     public partial class State
     {
-        public List<Run> runs = new List<Run>();
-        public Run Open(bool quiz, int idx) => runs.FirstOrDefault(r => r.quiz == quiz && r.idx == idx && idx != 0 && !r.ended);
+        public List<Study> runs = new List<Study>();
+        public Study OpenStudy(bool quiz, int idx) => runs.FirstOrDefault(r => r.quiz == quiz && r.idx == idx && idx != 0 && !r.ended);
     }
 
     public class QuizData
@@ -60,11 +60,11 @@ namespace Lorleria.Server
         static int ItemId(int question, int i) => question * 10 + i + 1;
 
         /// <summary>Done when every word item was answered (word types) or once answered (the others).</summary>
-        static bool Answered(QuizQuestion q, int id, Run run) =>
+        static bool Answered(QuizQuestion q, int id, Study run) =>
             run != null && (q.Words ? Enumerable.Range(0, q.items.Count).All(i => run.answers.Any(a => a.question == id && a.item == ItemId(id, i)))
                 : run.answers.Any(a => a.question == id));
 
-        JObject QuestionJson(Book b, QuizBook qb, int n, Run run)
+        JObject QuestionJson(Book b, QuizBook qb, int n, Study run)
         {
             var q = qb.questions[n];
             int id = QuestionId(b, n);
@@ -100,7 +100,7 @@ namespace Lorleria.Server
         }
 
         /// <summary>The book's quiz with the user's session: quizIndex (0 = none open) and the first question not yet done (1-based).</summary>
-        JObject QuizJson(Book b, Run run)
+        JObject QuizJson(Book b, Study run)
         {
             var qb = QuizOf(b);
             int next = Enumerable.Range(0, qb.questions.Count).FirstOrDefault(n => !Answered(qb.questions[n], QuestionId(b, n), run), qb.questions.Count - 1);
@@ -126,15 +126,15 @@ namespace Lorleria.Server
                 var b = OwnedBook(u, Int(req, "bookIndex") ?? 0);
                 QuizOf(b);
                 foreach (var r in u.State.runs.Where(r => r.quiz && r.book == b.idx && !r.ended)) { r.ended = true; r.end = DateTime.Now; }
-                var run = new Run { idx = NextId(), book = b.idx, quiz = true };
+                var run = new Study { idx = NextId(), book = b.idx, quiz = true };
                 u.State.runs.Add(run);
-                return new { quiz = QuizJson(b, run) };
+                return new { quiz = new { quizIndex = run.idx, lastQuestionNum = 1 } };
             });
 
             Map("urlBookStemQuizAnswer", (req, u) =>
             {
                 var q = req["quiz"];
-                var run = u.State.Open(true, Int(q, "quizIndex") ?? 0) ?? throw new ApiError("050002", "This quiz was not started.");
+                var run = u.State.OpenStudy(true, Int(q, "quizIndex") ?? 0) ?? throw new ApiError("050002", "This quiz was not started.");
                 var b = FindBook(run.book);
                 int question = Int(q, "questionIndex") ?? 0, item = Int(q, "itemIndex") ?? 0;
                 int n = Enumerable.Range(0, QuizOf(b).questions.Count).FirstOrDefault(i => QuestionId(b, i) == question, -1);
@@ -142,7 +142,7 @@ namespace Lorleria.Server
                 var qq = QuizOf(b).questions[n];
                 if (item != 0 && (!qq.Words || item < ItemId(question, 0) || item > ItemId(question, qq.items.Count - 1)))
                     throw new ApiError("050003", "This item is not in the question.");
-                run.answers.Add(new Answer
+                run.answers.Add(new StudyAnswer
                 {
                     question = question, item = item, wrongCount = Math.Max(0, Int(q, "wrongCount") ?? 0), value = Str(q, "value") ?? "",
                     studySec = Math.Max(0, Int(q, "studySec") ?? 0)
@@ -152,7 +152,7 @@ namespace Lorleria.Server
 
             Map("urlBookStemQuizEnd", (req, u) =>
             {
-                var run = u.State.Open(true, Int(req, "quiz", "quizIndex") ?? 0) ?? throw new ApiError("050002", "This quiz was not started.");
+                var run = u.State.OpenStudy(true, Int(req, "quiz", "quizIndex") ?? 0) ?? throw new ApiError("050002", "This quiz was not started.");
                 run.ended = true;
                 run.end = DateTime.Now;
                 run.studySec = (int)(run.end - run.start).TotalSeconds;

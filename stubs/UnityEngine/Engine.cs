@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 
@@ -119,7 +120,10 @@ namespace UnityEngine
             Input.pending.Clear(); Input.EndFrame();
             AudioSource.playing.Clear();
             Exceptions.Clear();
+            OnReset?.Invoke();
         }
+        // plugins clear their own pending work (tweens, delayed calls, waits) here
+        public static event Action OnReset;
 
         // Sends OnApplicationPause(paused) to every active script, as Unity does when the app goes to the background.
         public static void ApplicationPause(bool paused)
@@ -261,6 +265,9 @@ namespace UnityEngine
                 {
                     if (v is Object o && o != null) continue;
                     if (!IsEngineType(ft) && OnChain(g, ft)) continue;
+                    // a field of a type the script requires on its own object is linked to it, as the scene does
+                    if (mb.GetType().GetCustomAttributes(typeof(RequireComponent), true).Any(r => ((RequireComponent)r).m_Type0 == ft))
+                    { f.SetValue(mb, g.comps.Find(ft.IsInstanceOfType)); continue; }
                     f.SetValue(mb, Blank(g, f.Name, ft));
                 }
                 else if (ElementType(ft) is Type et)

@@ -100,6 +100,8 @@ namespace UnityEngine.Networking
             try
             {
                 if (timeout > 0) cts.CancelAfter(TimeSpan.FromSeconds(timeout));
+                if (new Uri(url).IsFile) { body = await File.ReadAllBytesAsync(new Uri(url).LocalPath, cts.Token); code = 200; }
+                else {
                 using var req = new HttpRequestMessage(new HttpMethod(method), url);
                 if (uploadHandler?.bytes is not null)
                 {
@@ -128,7 +130,9 @@ namespace UnityEngine.Networking
                 }
                 body = ms.ToArray();
                 if (code >= 400) { res = Result.ProtocolError; err = $"HTTP/1.1 {code} {resp.ReasonPhrase}"; }
+                }
             }
+            catch (IOException e) { res = Result.ConnectionError; err = e.Message; }
             catch (OperationCanceledException) { res = Result.ConnectionError; err = cts.IsCancellationRequested && timeout > 0 && !aborted ? "Request timeout" : "Request aborted"; }
             catch (HttpRequestException) { res = Result.ConnectionError; err = "Cannot connect to destination host"; }
             catch (Exception e) { res = Result.ConnectionError; err = e.Message; }
