@@ -19,6 +19,9 @@ namespace Lorleria.Player
         {
             var platform = Environment.GetEnvironmentVariable("LORLERIA_PLATFORM");
             if (!string.IsNullOrEmpty(platform)) Engine.Platform = Enum.Parse<RuntimePlatform>(platform, true);
+            // the device's network state, as the phone reports it (LORLERIA_NETWORK=NotReachable plays a device offline)
+            var network = Environment.GetEnvironmentVariable("LORLERIA_NETWORK");
+            if (!string.IsNullOrEmpty(network)) Engine.InternetReachability = Enum.Parse<NetworkReachability>(network, true);
             Engine.StartScene = () => new GameObject("AppManager").AddComponent<Lorleria.AppManager>();
             Engine.LoadStartScene();
             Engine.Run(0.1f);

@@ -113,7 +113,7 @@ namespace Lorleria.Server
                 ["direction"] = d.direction, ["directionAudio"] = Url("files/audio/diagram/direction-" + b.idx + ".mp3"),
                 ["resource"] = DiagramResource(b, d),
                 ["questionList"] = new JArray(Asked(d).Select(a => DiagramWord(d, a.id, a.word))),
-                ["localeList"] = new JArray(d.words.Select(w => DiagramWord(d, "", w.Key))),
+                ["localeList"] = new JArray(Asked(d).Select(a => a.word).Distinct().Select(w => DiagramWord(d, "", w))),
                 ["linkList"] = new JArray(d.links.Select((l, i) => new JObject
                 {
                     ["primary"] = DiagramWord(d, "P" + (i + 1), l[0]), ["secondary"] = DiagramWord(d, "S" + (i + 1), l[1])

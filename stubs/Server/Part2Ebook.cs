@@ -129,7 +129,9 @@ namespace Lorleria.Server
                 ["pageList"] = new JArray(lines.Take(b.pages.Count).Select((line, p) => new JObject
                 {
                     ["pageNumber"] = p,
-                    ["translateList"] = new JArray(new JObject { ["translate"] = line, ["startTime"] = 0.25, ["endTime"] = PageSeconds(b.pages[p]) - 0.25 })
+                    // the teacher's script: the page text, then its translation (the viewer shows pages with more than one line)
+                    ["translateList"] = new JArray(new[] { b.pages[p], line }.Select(text =>
+                        new JObject { ["translate"] = text, ["startTime"] = 0.25, ["endTime"] = PageSeconds(b.pages[p]) - 0.25 }))
                 }))
             };
         }

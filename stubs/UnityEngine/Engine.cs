@@ -20,6 +20,13 @@ namespace UnityEngine
         public static bool QuitRequested;
         // "Script.field" -> how many blank objects fill that serialized list/array (scene stand-in).
         public static readonly Dictionary<string, int> FillCounts = new Dictionary<string, int>();
+        // "Script.field" whose object the code shows / hides through its parent: the blank sits in a box of its own (scene stand-in).
+        public static readonly HashSet<string> Boxed = new HashSet<string>();
+        // "Script.field" -> the field whose object holds its blank(s) in the scene (a label inside its mask, items inside their container;
+        // "a,b": one in each).
+        public static readonly Dictionary<string, string> FillParents = new Dictionary<string, string>();
+        // "Script.field" whose object the scene saves hidden (the code shows it when needed).
+        public static readonly HashSet<string> FillHidden = new HashSet<string>();
         // Exceptions caught in messages, coroutines, Post()ed callbacks (logged, and the loop goes on, as in Unity).
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
@@ -54,6 +61,7 @@ namespace UnityEngine
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
             Input.BeginFrame();
+            RunStarts(); // as in Unity, scripts enabled last frame start before HTTP answers (dispatched from an Update) arrive
             while (posted.TryDequeue(out var a)) Guard(a);
             RunStarts();
             foreach (var mb in behaviours.ToArray()) if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) Send(mb, "Update");
@@ -264,16 +272,24 @@ namespace UnityEngine
                 if (IsRef(ft))
                 {
                     if (v is Object o && o != null) continue;
-                    if (!IsEngineType(ft) && OnChain(g, ft)) continue;
                     // a field of a type the script requires on its own object is linked to it, as the scene does
                     if (mb.GetType().GetCustomAttributes(typeof(RequireComponent), true).Any(r => ((RequireComponent)r).m_Type0 == ft))
                     { f.SetValue(mb, g.comps.Find(ft.IsInstanceOfType)); continue; }
-                    f.SetValue(mb, Blank(g, f.Name, ft));
+                    if (!IsEngineType(ft) && OnChain(g, ft)) continue;
+                    // "Script.field" = 0 in the scene table: a link the code sets at run time, left empty in the scene
+                    if (FillCounts.TryGetValue(mb.GetType().Name + "." + f.Name, out int none) && none == 0) continue;
+                    var at = Boxed.Contains(mb.GetType().Name + "." + f.Name) ? (GameObject)Blank(g, f.Name + "Box", typeof(GameObject)) : g;
+                    var b = Blank(at, f.Name, ft);
+                    f.SetValue(mb, b);
+                    // "Script.field" = n > 0: a container that holds n objects (blank children, as a prefab's)
+                    if (none > 0) TransformOf(b).GetChild(none - 1);
+                    if (FillHidden.Contains(mb.GetType().Name + "." + f.Name)) TransformOf(b).gameObject.SetActive(false);
                 }
                 else if (ElementType(ft) is Type et)
                 {
-                    FillCounts.TryGetValue(mb.GetType().Name + "." + f.Name, out int n);
-                    if (!IsRef(et)) n = 0;
+                    // key "Script.field", or "object.field" (the object a parent's field of that name holds) where one script type serves two slots
+                    if (!FillCounts.TryGetValue(g.name + "." + f.Name, out int n)) FillCounts.TryGetValue(mb.GetType().Name + "." + f.Name, out n);
+                    if (!IsRef(et) && !typeof(Object).IsAssignableFrom(et)) n = 0;
                     if (v is IList l && (l.Count > 0 || n == 0)) continue;
                     IList r = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
                     for (int i = 0; i < n; i++)
@@ -284,9 +300,22 @@ namespace UnityEngine
                     f.SetValue(mb, r);
                 }
                 else if (v is null && ft == typeof(string)) f.SetValue(mb, "");
-                else if (v is null && IsSerializable(ft) && !ft.IsValueType) f.SetValue(mb, JsonUtility.NewFilled(ft, 0));
+                else if (v is null && IsSerializable(ft) && !ft.IsValueType) f.SetValue(mb, JsonUtility.NewFilled(ft, 0, true));
+            }
+            foreach (var kv in FillParents)
+            {
+                var key = kv.Key.Split('.');
+                if (key[0] != mb.GetType().Name) continue;
+                var fs = SerializedFields(mb.GetType());
+                var to = kv.Value.Split(',').Select(p => TransformOf(fs.Find(x => x.Name == p)?.GetValue(mb))).ToList();
+                var v = fs.Find(x => x.Name == key[1])?.GetValue(mb);
+                int i = 0;
+                foreach (var o in v is IList l ? l.Cast<object>() : new[] { v })   // "a,b": the first in a, the second in b...
+                    if (TransformOf(o) is Transform t && to[i++ % to.Count] is Transform p && t._parent == g.transform) t.SetParent(p);
             }
         }
+
+        static Transform TransformOf(object o) => o is GameObject go ? go.transform : (o as Component)?.transform;
 
         static bool IsRef(Type t) => t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
         internal static bool IsEngineType(Type t) => t.Assembly == typeof(Engine).Assembly;
@@ -303,6 +332,7 @@ namespace UnityEngine
 
         static object Blank(GameObject parent, string name, Type t)
         {
+            if (!IsRef(t)) return Resources.Load(name, t); // an asset in a list (sprites...): a blank placeholder
             var child = new GameObject(name, parent.transform, parent.asset) { blank = true, fillDepth = parent.fillDepth + 1 };
             if (t == typeof(GameObject)) return child;
             return AddComponent(child, t);
@@ -350,6 +380,7 @@ namespace UnityEngine
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var root = CloneTree(src, null, map);
             root.name = src.name + "(Clone)";
+            root.fillDepth = 0; // made by code: a prefab instance is whole, wherever its blank prefab sat in the fill-in
             foreach (var kv in map)
                 if (kv.Key is Component c && c is not Transform)
                     foreach (var f in SerializedFields(c.GetType(), IsEngineType(c.GetType())))

@@ -54,17 +54,18 @@ namespace UnityEngine
             obj is null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
 
         // After reading, fields of [Serializable] class types, Lists and arrays are never null (as Unity leaves them).
-        internal static object NewFilled(Type t, int depth)
+        // strings = true: null strings become "" too, as a scene holds them
+        internal static object NewFilled(Type t, int depth, bool strings = false)
         {
             object o;
             if (t.IsArray) o = Array.CreateInstance(t.GetElementType(), 0);
             else if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) is null) return null;
             else o = Activator.CreateInstance(t, true);
-            FillNulls(o, depth + 1);
+            FillNulls(o, depth + 1, strings);
             return o;
         }
 
-        static void FillNulls(object o, int depth)
+        static void FillNulls(object o, int depth, bool strings = false)
         {
             if (o is null || depth > 10) return;
             var t = o.GetType();
@@ -73,10 +74,11 @@ namespace UnityEngine
             foreach (var f in Engine.SerializedFields(t))
             {
                 var ft = f.FieldType;
+                if (strings && ft == typeof(string) && f.GetValue(o) is null) f.SetValue(o, "");
                 if (ft == typeof(string) || ft.IsValueType || typeof(Object).IsAssignableFrom(ft) || !Engine.IsSerializable(ft)) continue;
                 var v = f.GetValue(o);
-                if (v is null) { if (depth < 10) f.SetValue(o, NewFilled(ft, depth)); }
-                else FillNulls(v, depth + 1);
+                if (v is null) { if (depth < 10) f.SetValue(o, NewFilled(ft, depth, strings)); }
+                else FillNulls(v, depth + 1, strings);
             }
         }
     }

@@ -12,6 +12,101 @@ namespace UnityEngine
             // BookQuizDiagramScript's series-complete and like-book popups: Labels[0..1], Buttons[0..1]
             FillCounts["UIPopupContainer.Labels"] = 2;
             FillCounts["UIPopupContainer.Buttons"] = 2;
+            // Main (MainScriptNewVersion): week books indexed without a bound check; explore-more cards
+            FillCounts["FrameWeekMore.books"] = 5;
+            FillCounts["FrameExploreMore.books"] = 4;
+            // Setting: mobile-data status icons (ready, code asked, no parent)
+            FillCounts["SettingScript.spritesStatus"] = 3;
+            // Search: course icon of a series group (Pogo, Bullfrog)
+            FillCounts["SeriesGroupItem.SpritesCourse"] = 2;
+            // Course and Collection: a tab per course (Pogo, Bullfrog), Course sub-tabs Before / Continue / Complete / My Favorite,
+            // one name / total / current text per tab, My Diagram button sprites (some completed, none)
+            FillCounts["frameTabBtn.tabBtns"] = 2;
+            FillCounts["frameTabBtnSorting.tabBtns"] = 4;
+            FillCounts["TabBtn.textBtn"] = 1;
+            FillCounts["TabBtn.textTotalCnt"] = 1;
+            FillCounts["TabBtn.textCurrentCnt"] = 1;
+            FillCounts["CourseScript._spritesBtnDiagram"] = 2;
+            // Course: the My Diagram / My Vocabulary panels, My Diagram's list and settings popups are saved hidden
+            foreach (var k in new[] { "CourseScript.objMyDiagram", "CourseScript.objMyVoca", "DiagramScript.popupDiagramShowList", "DiagramScript.objPopupSetting" }) FillHidden.Add(k);
+            // My Diagram list edit: the sort combo's items (Recent, Topic A-Z, Schedule), the Topic panel's A-Z buttons
+            FillCounts["comboBox.items"] = 3;
+            FillCounts["PanelTopic.alphabetButtons"] = 26;
+            // Course book card: read count, read time and topic sit in boxes the code hides; Collection: a series' current / total box
+            foreach (var k in new[] { "BookItem.textReadCnt", "BookItem.readTime", "BookItem.textTopic", "SeriesItem.textCurrentCnt" }) Boxed.Add(k);
+            // Diagram: word bank lines[0..1]; a sentence box's lines (without layout widths each word takes a line)
+            FillCounts["WordBank.lines"] = 2;
+            FillCounts["DiagramSentenceBox.lines"] = 8;
+            // Match diagram: two example cards, the pairs shown at the end, feedback backgrounds (right, wrong, gray)
+            FillCounts["ExampleCard.matchItems"] = 2;
+            FillCounts["MatchSetObject.setItems"] = 3;
+            FillCounts["DiagramMatchItem._spritesBg"] = 3;
+            // Diagram settings popup: language buttons (EN, KR, EN/KR), audio buttons (auto, manual)
+            FillCounts["PopupDiagramSetting.languageBtns"] = 3;
+            FillCounts["PopupDiagramSetting.audioTypeBtns"] = 2;
+            // Diagram: links the code sets at run time (0 = left empty)
+            FillCounts["WordBank.selectedWordItem"] = 0;
+            FillCounts["DiagramObject.selectedTextBox"] = 0;
+            FillCounts["DiagramObject.sentenceBoxGrps"] = 0;
+            FillCounts["DiagramTextBox.connectedSentenceBox"] = 0;
+            FillCounts["DiagramTextBox.linkVocaItem"] = 0;
+            FillCounts["ExampleCard.linkAnswerItem"] = 0;
+            FillCounts["DiagramMatchObject.btnNextSubDiagram"] = 0;
+            // Ebook viewer: the two PC page objects (Awake takes [0], [1]); the word action box is made from its prefab at run time
+            FillCounts["EbookViewerScript.pcPageObjs"] = 2;
+            FillCounts["EbookViewerScript.goWordSaveSoundBox"] = 0;
+            FillCounts["EbookViewerScript.firstPageObj"] = 0;
+            FillCounts["EbookViewerScript.secondPageObj"] = 0;
+            FillCounts["PopupPageZoom.firstPageObj"] = 0;
+            FillCounts["PopupPageZoom.secondPageObj"] = 0;
+            // Quiz (BookQuizDiagramScript): the intros' "N Questions" labels; a step per VocabularyP question (book 1 has 6), each with
+            // sprites by VocaProgress (3); answer slots: match 6 (items[2..5] hidden per page), select / sound examples 4,
+            // comprehension sentences 4 (A..D), typing a box per letter (past the last one is read too); the sound button's 2 sprites;
+            // ordering: 3 boxes and 3 sentences (children of its two containers)
+            FillCounts["BookQuizDiagramScript.introQuestionsInfo"] = 2;
+            FillCounts["LayoutVocaStep.VocaStepInfos"] = 6;
+            FillCounts["VocaStepInfo._spritesPicture"] = 3;
+            FillCounts["VocaStepInfo._spritesTyping"] = 3;
+            FillCounts["VocaStepInfo._spritesListening"] = 3;
+            FillCounts["VocaStepInfo._spritesSpeaking"] = 3;
+            FillCounts["QuizVocabularyMatch.items"] = 6;
+            FillCounts["QuizVocabularySelect.items"] = 4;
+            FillCounts["QuizVocabularySound.sentences"] = 4;
+            FillCounts["QuizComprehension.sentences"] = 4;
+            FillCounts["QuizVocabularyTyping.items"] = 12;
+            FillCounts["QuizVocabularySound.spritesSoundBtn"] = 2;
+            FillCounts["QuizOrdering.tfContentsBox"] = 3;
+            FillCounts["QuizOrdering.tfContentsItem"] = 3;
+            // Quiz: comprehension / sound examples sit in the container the code shuffles (and hides for true/false);
+            // a text box's sound label sits in its fill mask (shown while the word is read)
+            FillParents["QuizComprehension.sentences"] = "tfContents";
+            FillParents["QuizVocabularySound.sentences"] = "tfContents";
+            FillParents["DiagramTextBox.textSoundWord"] = "imgMaskSound";
+            // Quiz typing: the answer box sits in the layout shown for the answer; the retry button is hidden until a second wrong word
+            FillParents["QuizVocabularyTyping.correctTextBox"] = "objLayoutCorrect";
+            FillHidden.Add("QuizVocabularyTyping.btnRetryQuiz");
+            // Result (quiz and ebook): each reward text sits in a box the code shows or hides
+            foreach (var k in new[] { "FrameResult.textRewardStar", "FrameResult.textRewardTrophy", "FrameResult.textRewardStarMission", "FrameResult.textRewardTrophyMission" }) Boxed.Add(k);
+            // Quiz: the quiz and diagram areas sit in the container hidden for the result
+            FillParents["BookQuizDiagramScript.targetQuiz"] = "objQuizDiagramContainer";
+            FillParents["BookQuizDiagramScript.targetDiagram"] = "objQuizDiagramContainer";
+            FillParents["BookQuizDiagramScript.targetDiagramMatch"] = "objQuizDiagramContainer";
+            FillParents["BookQuizDiagramScript.layoutVocaStep"] = "objQuizDiagramContainer";
+            FillParents["BookQuizDiagramScript.introQuestionsInfo"] = "objQuizIntro,objQuizIntroComplete";
+            FillParents["BookQuizDiagramScript.textQuizNo"] = "objQuizNo";
+            FillParents["BookQuizDiagramScript.textQuizTotalCnt"] = "objQuizNo";
+            // Quiz: links the code sets at run time (the shared word bank and next button, the selected box)
+            FillCounts["QuizObject.wordBank"] = 0;
+            FillCounts["QuizVocabularyMatch.wordBank"] = 0;
+            FillCounts["QuizVocabularyTyping.wordBank"] = 0;
+            FillCounts["QuizObject.btnNextSubDiagram"] = 0;
+            FillCounts["QuizVocabularyMatch.btnNextSubDiagram"] = 0;
+            FillCounts["QuizVocabularySelect.btnNextSubDiagram"] = 0;
+            FillCounts["QuizVocabularyTyping.btnNextSubDiagram"] = 0;
+            FillCounts["QuizVocabularySound.btnNextSubDiagram"] = 0;
+            FillCounts["QuizVocabularyMatch.selectedTextBox"] = 0;
+            FillCounts["QuizOrdering.selectedOrderingItem"] = 0;
+            FillCounts["QuizOrdering.selectedOrderingBox"] = 0;
         }
     }
 }

@@ -22,7 +22,12 @@ namespace UnityEngine
         public Transform parent { get => _parent; set => SetParent(value); }
         public Transform root { get { var t = this; while (t._parent is not null) t = t._parent; return t; } }
         public int childCount => kids.Count;
-        public Transform GetChild(int index) => kids[index];
+        // A blank object (scene fill-in) holds the children a prefab would: GetChild past the end adds blank ones.
+        public Transform GetChild(int index)
+        {
+            while (go.blank && index >= kids.Count) new GameObject("child_" + kids.Count, this, go.asset) { blank = true, fillDepth = go.fillDepth + 1 };
+            return kids[index];
+        }
         public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
         public bool IsChildOf(Transform p) { for (var t = this; t is not null; t = t._parent) if (t == p) return true; return false; }
 

@@ -86,13 +86,33 @@ namespace Lorleria
             Transform uiRoot = NewChild("UIRoot", transform).transform;
             AddView<LoadingScript>(uiRoot, eScreenType.Loading);
             AddView<LogInScript>(uiRoot, eScreenType.Login);
-            AddView<SelectTopicScript>(uiRoot, eScreenType.SelectTopics);
+            // 장면: tfContent 아래 주제 칸(TopicItem) 하나, prefabTopicItem 은 칸 하나를 담은 묶음 (모자란 칸은 SelectTopicScript 가 만든다)
+            Main.FrameOtherBooks frameTopics = AddView<SelectTopicScript>(uiRoot, eScreenType.SelectTopics).GetComponentInChildren<Main.FrameOtherBooks>(true);
+            frameTopics.tfContent.GetChild(0).GetComponent<Main.TopicItem>();
+            frameTopics.prefabTopicItem.transform.GetChild(0);
             AddView<MainScriptNewVersion>(uiRoot, eScreenType.Main).type = eScreenType.Main;
-            AddView<SearchScript>(uiRoot, eScreenType.BookSearch);
-            AddView<CourseScript>(uiRoot, eScreenType.BookCourse);
+            // 장면: 검색 화면의 prefabTopicItem 도 주제 칸(TopicItem) 하나를 담은 묶음, 과정 콤보는 All / Pogo / Bullfrog 세 칸
+            SearchScript search = AddView<SearchScript>(uiRoot, eScreenType.BookSearch);
+            search.GetComponentInChildren<Common.FrameTopics>(true).prefabTopicItem.transform.GetChild(0);
+            Common.ComboBox comboCourse = search.GetComponentInChildren<Common.ComboBox>(true);
+            for (int i = 0; i < 3; i++) comboCourse.items.Add(comboCourse.itemContainer.transform.GetChild(i).gameObject);
+            // 장면: 코스 화면의 objMyDiagram / objMyVoca 창 아래 DiagramScript / VocabularyScript
+            Transform course = AddView<CourseScript>(uiRoot, eScreenType.BookCourse).transform;
+            NewChild("DiagramScript", course.Find("objMyDiagram")).AddComponent<DiagramScript>();
+            NewChild("VocabularyScript", course.Find("objMyVoca")).AddComponent<VocabularyScript>();
             AddView<CollectionScript>(uiRoot, eScreenType.BookCollection);
             AddView<BookQuizDiagramScript>(uiRoot, eScreenType.BookQuizDiagram);
-            eBookViewerScript = AddView<EbookViewerScript>(uiRoot, eScreenType.EbookViewer);
+            // 장면: 뷰어의 AudioSource 와 인스펙터 연결 (페이지 슬라이더 -> OnPageSliderValueChanged, 배속 토글, 줌 팝업, 핀치 이미지), 단어 상자 프리팹은 꺼진 채
+            EbookViewerScript ebook = eBookViewerScript = AddView<EbookViewerScript>(uiRoot, eScreenType.EbookViewer);
+            ebook.gameObject.AddComponent<AudioSource>();
+            ebook.prefabWordSaveSoundBox.SetActive(false);
+            ebook.pageSlider.onValueChanged.AddListener(_ => ebook.OnPageSliderValueChanged());
+            ebook.objToggleSpeed.GetComponent<ToggleAudioSpeed>().ebookViewerScript = ebook;
+            PopupPageZoom zoom = ebook.objPageZoomSlider.GetComponent<PopupPageZoom>();
+            zoom.ebookViewerScript = ebook;
+            zoom.firstPageObj = ebook.transform.Find("pcPageObjs_0").GetComponent<EbookPageObject>();
+            zoom.secondPageObj = ebook.transform.Find("pcPageObjs_1").GetComponent<EbookPageObject>();
+            foreach (PinchAndDragImage pinch in ebook.GetComponentsInChildren<PinchAndDragImage>(true)) pinch.ebookViewerScript = ebook;
             AddView<SettingScript>(uiRoot, eScreenType.Setting);
             webviewScript = AddView<WebviewScript>(uiRoot, eScreenType.Webview);
 

@@ -84,8 +84,12 @@ namespace BestHTTP
             return this;
         }
 
+        static int resets; // answers to requests sent before an Engine.Reset are dropped
+        static HTTPRequest() => Engine.OnReset += () => resets++;
+
         async Task Run()
         {
+            int sentAt = resets;
             HTTPRequestStates state;
             HTTPResponse response = null;
             using var cts = new CancellationTokenSource(Timeout);
@@ -115,6 +119,7 @@ namespace BestHTTP
             }
             Engine.Post(() =>
             {
+                if (sentAt != resets) return;
                 State = state;
                 callback?.Invoke(this, response);
             });

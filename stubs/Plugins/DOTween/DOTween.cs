@@ -93,6 +93,8 @@ namespace DG.Tweening
             tweens.Add(t);
             Engine.OnFrame -= Update;
             Engine.OnFrame += Update;
+            Engine.OnReset -= tweens.Clear;
+            Engine.OnReset += tweens.Clear;
             return t;
         }
 

@@ -62,6 +62,8 @@ namespace Cysharp.Threading.Tasks
             polls.Add((done, p));
             Engine.OnFrame -= Update;
             Engine.OnFrame += Update;
+            Engine.OnReset -= polls.Clear;
+            Engine.OnReset += polls.Clear;
             return new UniTask(p);
         }
 

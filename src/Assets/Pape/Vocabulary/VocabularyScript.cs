@@ -399,7 +399,7 @@ public class VocabularyScript : MonoBehaviour
         frameWordList.scrollRect.RefillCells(0);
         frameWordList.scrollRect.verticalNormalizedPosition = 0;
         comboBoxTitle.objSelectedItem.transform.GetChild(0).GetComponent<TMPro.TextMeshProUGUI>().text = bookName;
-        EnableDeleteButton(!isEmpty);
+        EnableDeleteButton(checkCnt != 0);
     }
 
     private void AddItem(int _addBook, Action _OnComplete)

@@ -242,6 +242,7 @@ namespace Lorleria
       RequestBookDiagram(idxDiagram, () =>
       {
         targetDiagram.localeList = diagramDao.localeList;
+        if (diagramDao.diagramType.Equals("4")) targetDiagramMatch.onStartAction(); else targetDiagram.onStartAction();
       });
       });
     }

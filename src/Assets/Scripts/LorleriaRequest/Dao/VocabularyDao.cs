@@ -38,6 +38,7 @@ namespace Lorleria.Http
             bookName = _data.bookName;
             topicName = _data.topicName;
             inputDate = _data.inputDate;
+            bIsCheck = _data.bIsCheck;
             return this;
         }
     }

@@ -53,6 +53,7 @@ namespace Lorleria
                 {
                     EbookPageDataObject _newItem = new EbookPageDataObject();
                     _newItem.pageIndex = _curPageIndex;
+                    _newItem.ebookViewerScript = this;
 
                     int indexPage01 = -1;
                     int indexPage02 = -1;
