@@ -185,8 +185,9 @@ namespace Lorleria.Server
             Map("urlBookRead", (req, u) =>
             {
                 var (b, s) = Reading(u, req["read"]);
-                var pageIn = Ints(req, "read", "pageIn", "pageNumberList");
-                if (pageIn.Count == 0 || pageIn.Any(p => p < 0 || p >= b.pages.Count)) throw new ApiError("030002", "This page is not in the book.");
+                // a page past the end is left out (after "read again" the viewer's progress units double and it may ask for one)
+                var pageIn = Ints(req, "read", "pageIn", "pageNumberList").Where(p => p >= 0 && p < b.pages.Count).ToList();
+                if (pageIn.Count == 0) throw new ApiError("030002", "This page is not in the book.");
                 var outIds = Ints(req, "read", "pageOut", "pageOutList");
                 if (outIds.Any(id => u.State.pageIds.ContainsKey(id)))
                     s.readSec += Math.Max(0, Int(req, "read", "pageOut", "readSec") ?? 0);

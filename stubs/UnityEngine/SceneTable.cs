@@ -17,6 +17,14 @@ namespace UnityEngine
             FillCounts["FrameExploreMore.books"] = 4;
             // Setting: mobile-data status icons (ready, code asked, no parent)
             FillCounts["SettingScript.spritesStatus"] = 3;
+            // Setting: the mobile-data switch sits in its row; the parent-code panel (saved hidden) holds its texts, code field and buttons
+            FillParents["SettingScript.uiToggleLte"] = "objLteOnOff";
+            FillHidden.Add("SettingScript.objPanelLteOnOff");
+            foreach (var f in new[] { "objInputField", "objTextLine01", "objTextLine02", "objTextLine03", "textDownloadStatus", "imgDownloadStatus", "objEmptySpace",
+                "objBtnCloseLte", "objBtnCancel", "objBtnParentsCheck", "objBtnAuthNumberRetry", "objBtnAuthNumberConfirm", "objBtnParentsConfirmFail" })
+                FillParents["SettingScript." + f] = "objPanelLteOnOff";
+            foreach (var f in new[] { "inputFieldConfirmNum", "textInputField", "textPlaceholder", "objBtnInputFieldClear" }) FillParents["SettingScript." + f] = "objInputField";
+            for (int i = 1; i <= 3; i++) FillParents["SettingScript.textLine0" + i] = "objTextLine0" + i;
             // Search: course icon of a series group (Pogo, Bullfrog)
             FillCounts["SeriesGroupItem.SpritesCourse"] = 2;
             // Course and Collection: a tab per course (Pogo, Bullfrog), Course sub-tabs Before / Continue / Complete / My Favorite,
@@ -52,15 +60,23 @@ namespace UnityEngine
             FillCounts["DiagramTextBox.linkVocaItem"] = 0;
             FillCounts["ExampleCard.linkAnswerItem"] = 0;
             FillCounts["DiagramMatchObject.btnNextSubDiagram"] = 0;
-            // Ebook viewer: the two PC page objects (Awake takes [0], [1]); the word action box is made from its prefab at run time
+            // Diagram: a sentence's words sit in its contents (hidden for the answer sentence); the Korean sub-box and the match's
+            // sound boxes are saved hidden (shown while a word is read), each label inside its box
+            FillParents["DiagramSentenceBox.lines"] = "tfContents";
+            foreach (var k in new[] { "DiagramTextBox.objSubLocaleBox", "SoundBox.objSubLocaleBox", "QuestionCard.soundBox", "ExampleCard.soundBox" }) FillHidden.Add(k);
+            FillParents["DiagramTextBox.textSubLocaleWord"] = "objSubLocaleBox";
+            FillParents["SoundBox.textSubLocaleWord"] = "objSubLocaleBox";
+            // Ebook viewer: the two PC page objects (Awake takes [0], [1] as its first/second page); the word action box is made from
+            // its prefab (saved hidden) at run time; the quiz button's guide is saved hidden
             FillCounts["EbookViewerScript.pcPageObjs"] = 2;
-            FillCounts["EbookViewerScript.goWordSaveSoundBox"] = 0;
-            FillCounts["EbookViewerScript.firstPageObj"] = 0;
-            FillCounts["EbookViewerScript.secondPageObj"] = 0;
-            FillCounts["PopupPageZoom.firstPageObj"] = 0;
-            FillCounts["PopupPageZoom.secondPageObj"] = 0;
+            foreach (var k in new[] { "EbookViewerScript.goWordSaveSoundBox", "EbookViewerScript.firstPageObj", "EbookViewerScript.secondPageObj" }) FillCounts[k] = 0;
+            FillHidden.Add("EbookViewerScript.prefabWordSaveSoundBox");
+            FillHidden.Add("QuizDiagramBtn.objGuideQuizDiagram");
+            // a page object's two-page images sit in its horizontal layout, the one-page (portrait / zoomed) images in its vertical one
+            foreach (var f in new[] { "imgPage01", "imgPage02", "imgPageLandscapeMode01", "imgPageLandscapeMode02" }) FillParents["EbookPageObject." + f] = "objHorizonMode";
+            foreach (var f in new[] { "imgVerticalPage01", "imgVerticalPage02", "scrollRect", "imgPagePortraiteMode" }) FillParents["EbookPageObject." + f] = "objVerticalMode";
             // Quiz (BookQuizDiagramScript): the intros' "N Questions" labels; a step per VocabularyP question (book 1 has 6), each with
-            // sprites by VocaProgress (3); answer slots: match 6 (items[2..5] hidden per page), select / sound examples 4,
+            // sprites by VocaProgress (3); answer slots: fill-in sentences 4 (all must be filled), match 6 (items[2..5] hidden per page), select / sound examples 4,
             // comprehension sentences 4 (A..D), typing a box per letter (past the last one is read too); the sound button's 2 sprites;
             // ordering: 3 boxes and 3 sentences (children of its two containers)
             FillCounts["BookQuizDiagramScript.introQuestionsInfo"] = 2;
@@ -69,6 +85,7 @@ namespace UnityEngine
             FillCounts["VocaStepInfo._spritesTyping"] = 3;
             FillCounts["VocaStepInfo._spritesListening"] = 3;
             FillCounts["VocaStepInfo._spritesSpeaking"] = 3;
+            FillCounts["QuizVocabulary.items"] = 4;
             FillCounts["QuizVocabularyMatch.items"] = 6;
             FillCounts["QuizVocabularySelect.items"] = 4;
             FillCounts["QuizVocabularySound.sentences"] = 4;
@@ -82,9 +99,13 @@ namespace UnityEngine
             FillParents["QuizComprehension.sentences"] = "tfContents";
             FillParents["QuizVocabularySound.sentences"] = "tfContents";
             FillParents["DiagramTextBox.textSoundWord"] = "imgMaskSound";
+            FillParents["QuizOrderingBox.textSoundWord"] = "imgMaskSound";
             // Quiz typing: the answer box sits in the layout shown for the answer; the retry button is hidden until a second wrong word
             FillParents["QuizVocabularyTyping.correctTextBox"] = "objLayoutCorrect";
             FillHidden.Add("QuizVocabularyTyping.btnRetryQuiz");
+            // Quiz screen's popups (like the book, diagram settings) are saved hidden
+            FillHidden.Add("BookQuizDiagramScript.objPopupLikeBook");
+            FillHidden.Add("BookQuizDiagramScript.objPopupSetting");
             // Result (quiz and ebook): each reward text sits in a box the code shows or hides
             foreach (var k in new[] { "FrameResult.textRewardStar", "FrameResult.textRewardTrophy", "FrameResult.textRewardStarMission", "FrameResult.textRewardTrophyMission" }) Boxed.Add(k);
             // Quiz: the quiz and diagram areas sit in the container hidden for the result
@@ -97,6 +118,8 @@ namespace UnityEngine
             FillParents["BookQuizDiagramScript.textQuizTotalCnt"] = "objQuizNo";
             // Quiz: links the code sets at run time (the shared word bank and next button, the selected box)
             FillCounts["QuizObject.wordBank"] = 0;
+            FillCounts["QuizVocabulary.wordBank"] = 0;
+            FillCounts["QuizVocabulary.selectedTextBox"] = 0;
             FillCounts["QuizVocabularyMatch.wordBank"] = 0;
             FillCounts["QuizVocabularyTyping.wordBank"] = 0;
             FillCounts["QuizObject.btnNextSubDiagram"] = 0;
@@ -107,6 +130,7 @@ namespace UnityEngine
             FillCounts["QuizVocabularyMatch.selectedTextBox"] = 0;
             FillCounts["QuizOrdering.selectedOrderingItem"] = 0;
             FillCounts["QuizOrdering.selectedOrderingBox"] = 0;
+            FillCounts["QuizVocabularyTypingItem.linkWordBankItem"] = 0;
         }
     }
 }

@@ -34,10 +34,10 @@ namespace Lorleria.Tests
         List<string> Paths(string text, string tail = "") => Screen().Split('\n').Select(l => l.Trim()).Where(l => l.Contains(text))
             .Select(l => l.Split("  ")[0]).Where(p => p.EndsWith(tail)).Select(p => p.Substring(0, p.Length - tail.Length)).ToList();
 
-        // Once the diagram takes input, taps the box, then the word in the word bank.
+        // Once the diagram and its word bank take input, taps the box, then the word in the word bank.
         void Fill(string box, string word)
         {
-            Assert.True(WaitFor(() => !Diagram.bIsLockInput), Screen());
+            Assert.True(WaitFor(() => !Diagram.bIsLockInput && !Diagram.wordBank.bIsLockInput), Screen());
             Assert.Equal("", Do("tap " + box));
             Assert.Equal("", Do("tap " + Paths("/textWord  \"" + word + "\"", "/textWord").Single(p => p.Contains("/wordBank/"))));
         }

@@ -1,60 +1,28 @@
 // Quiz screen (issue 7): BookQuizDiagramScript and the quiz scripts, driven through the Player and the server replacement.
 using System;
-using System.IO;
-using Lorleria;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Lorleria.Http;
+using Lorleria.Server;
 using UnityEngine;
 
 namespace Lorleria.Tests
 {
     public class QuizTests : AppFixture
     {
-        const string Isbn = "9791100000011";
+        void Login() => LoginAs("kid2", "pass5678");
 
-        // kid2 logs in; book 1 (read to its end) is on the device, as its download leaves it; its detail popup -> Quiz.
-        void OpenQuiz() { OpenQuiz0(); Console.WriteLine(Do("tap objBtnQuiz")); }
-
-        void OpenQuiz0()
+        // From the book's detail popup, its button (Quiz, or Continue); the book, then the diagram, are downloaded on first use.
+        void OpenQuiz(int book, string button = "objBtnQuiz")
         {
-            Assert.True(WaitFor(() => AppManager.Instance.curScreen == eScreenType.Login), Screen());
-            Engine.Run(0.3f);
-            Do("type inputFieldID kid2");
-            Do("type inputFieldPW pass5678");
-            Do("tap btnLogin");
-            Assert.True(WaitFor(() => AppManager.Instance.curScreen == eScreenType.Main), Screen());
-            AppManager.Instance.selectedBookItemDao = new BookItemDao { idx = 1 };
-            AppManager.Instance.ShowBookDetailPopup();
-            var detail = AppManager.Instance.objPopupBookDetail.GetComponentInChildren<BookDetailScript>().bookDetail;
-            Assert.True(WaitFor(() => detail.daoBookData?.idx == 1), Screen());
-            var book = detail.daoBookData;
-            PlayerPrefs.SetString(Isbn, book.resource.version);
-            PlayerPrefs.SetString("diagram_" + Isbn, book.diagram.resource.version);
-            Directory.CreateDirectory(Constants.ResourcePath + Isbn);
-            Directory.CreateDirectory(Constants.ResourcePath + "diagram/" + Isbn);
-            Engine.Run(0.3f);
+            var app = AppManager.Instance;
+            if (PlayerPrefs.GetString(Server.Books.Find(b => b.idx == book).isbn) == "") DownloadBook(book); else OpenBookDetail(book);
+            Assert.Equal("", Do("tap bookDetail/" + button));
+            Assert.True(WaitFor(() => app.objPopupDownloading.activeSelf || app.curScreen == eScreenType.BookQuizDiagram), Screen());
+            if (app.objPopupDownloading.activeSelf) Assert.Equal("", Do("tap DownloadScript/objBtnDownloadStart"));
+            Assert.True(WaitFor(() => app.curScreen == eScreenType.BookQuizDiagram && !app.objPopupDownloading.activeSelf), Screen());
         }
-
-        // The path of the active object whose text is TEXT (its own line in `screen`), or of its parent (the button it labels).
-        string PathOf(string text, bool parent = true, string under = "")
-        {
-            foreach (var line in Screen().Split('\n'))
-            {
-                var t = line.Trim();
-                int q = t.IndexOf("  \"" + text + "\"", StringComparison.Ordinal);
-                if (q < 0 || !t.Contains(under)) continue;
-                var path = t.Substring(0, q);
-                return parent ? path.Substring(0, path.LastIndexOf('/')) : path;
-            }
-            return null;
-        }
-
-        bool Shows(string text) => Screen().Contains("\"" + text + "\"");
-
-        static readonly System.Collections.Generic.Dictionary<string, string> Meaning = new System.Collections.Generic.Dictionary<string, string>
-        {
-            ["a small insect that makes honey"] = "bee", ["the part of a plant with colorful petals"] = "flower", ["a sweet food that bees make"] = "honey",
-            ["the color of a strawberry"] = "red", ["to stop sleeping"] = "wake"
-        };
 
         ResponseDao Post(string url, RequestDao dao)
         {
@@ -65,34 +33,28 @@ namespace Lorleria.Tests
             return got;
         }
 
-        // Answers, as the app sends them, every word of the book's word questions but one, so each asks one word.
-        void SeedWords(int book)
+        // Answers as the app sends them: every item of the first FULL questions, all words but the first of the later word questions.
+        void Seed(int book, int full)
         {
-            var run = Post(Constants.urlBookStemQuizStart, new RequestDao { bookIndex = book }).quiz.quizIndex;
-            foreach (var q in Post(Constants.urlBookStemQuiz, new RequestDao { bookIndex = book }).quiz.questionList)
-                if (q.type == "VocabularyP")
-                    foreach (var item in q.itemList.GetRange(1, q.itemList.Count - 1))
-                        Post(Constants.urlBookStemQuizAnswer, new RequestDao { quiz = new RequestBookQuizDao { quizIndex = run, questionIndex = q.idx, itemIndex = item.idx, value = item.word } });
+            int run = Post(Constants.urlBookStemQuizStart, new RequestDao { bookIndex = book }).quiz.quizIndex;
+            var qs = Post(Constants.urlBookStemQuiz, new RequestDao { bookIndex = book }).quiz.questionList;
+            for (int n = 0; n < qs.Count; n++)
+                foreach (var i in qs[n].type == "VocabularyP" ? qs[n].itemList.Skip(n < full ? 0 : 1) : n < full ? new[] { new QuizItemListDao() } : new QuizItemListDao[0])
+                    Post(Constants.urlBookStemQuizAnswer, new RequestDao { quiz = new RequestBookQuizDao { quizIndex = run, questionIndex = qs[n].idx, itemIndex = i.idx, value = i.word } });
         }
 
-        bool Locked()
-        {
-            var quiz = AppManager.Instance.GetUIView(eScreenType.BookQuizDiagram).GetComponentInChildren<BookQuizDiagramScript>();
-            foreach (var c in quiz.GetComponentsInChildren<MonoBehaviour>())
-            {
-                var f = c.GetType().GetField("bIsLockInput", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                if (f != null && (bool)f.GetValue(c)) return true;
-            }
-            return false;
-        }
-
-        void Dump(string tag)
-        {
-            Console.WriteLine("=====" + tag);
-            Console.WriteLine(string.Join("\n", Array.FindAll(Screen().Split('\n'), l => l.Contains("\"") || l.Contains("[button") || l.Contains("BookQuizDiagramScript/") && l.Split('/').Length < 7)));
-        }
+        Study Run(int book) => Server.Users.Find(u => u.id == "kid2").State.runs.FindLast(r => r.quiz && r.book == book);
 
         T Quiz<T>() where T : Component => AppManager.Instance.GetUIView(eScreenType.BookQuizDiagram).GetComponentInChildren<T>();
+
+        // Input is taken once the intro is gone, the direction read and the items shown (the quiz scripts' input lock).
+        bool Locked() => Quiz<BookQuizDiagramScript>().GetComponentsInChildren<MonoBehaviour>().Any(c =>
+            c.GetType().GetField("bIsLockInput", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c) is true);
+
+        bool Shows(string text) => Screen().Contains("  \"" + text + "\"");
+
+        void WaitShown(string text, float s = 15) =>
+            Assert.True(WaitFor(() => Shows(text) && !Screen().Contains("Questions\"") && !Locked(), s), "no " + text + ":\n" + Screen());
 
         // The path `screen` prints for an object (same-named siblings get #2, #3...).
         static string PathTo(Component c)
@@ -100,112 +62,220 @@ namespace Lorleria.Tests
             var path = "";
             for (var t = c.transform; t != null; t = t.parent)
             {
-                var sibs = t.parent == null ? null : t.parent;
                 int k = 0;
-                if (sibs != null) for (int i = 0; i < sibs.childCount && sibs.GetChild(i) != t; i++) if (sibs.GetChild(i).name == t.name) k++;
+                for (int i = 0; t.parent != null && t.parent.GetChild(i) != t; i++) if (t.parent.GetChild(i).name == t.name) k++;
                 path = t.name + (k > 0 ? "#" + (k + 1) : "") + (path == "" ? "" : "/" + path);
             }
             return path;
         }
 
-        string TapNext()
+        void Tap(Component c) => Assert.Equal("", Do("tap " + PathTo(c)));
+
+        // The button labelled TEXT (the parent of the text's line in `screen`).
+        void TapText(string text, string suffix = "")
         {
-            Assert.True(WaitFor(() => Screen().Contains("BookQuizDiagramScript/btnNext  [button]"), 15), Screen());
-            return Do("tap BookQuizDiagramScript/btnNext");
+            var line = Screen().Split('\n').Select(l => l.Trim()).First(l => l.EndsWith("  \"" + text + "\""));
+            var path = line.Substring(0, line.IndexOf("  ", StringComparison.Ordinal));
+            Assert.Equal("", Do("tap " + path.Substring(0, path.LastIndexOf('/')) + suffix));
         }
+
+        void TapBank(string word) => Tap(Quiz<WordBank>().words.First(w => w.gameObject.activeSelf && w.bIsActive && w.strWord == word));
 
         void TapLetters(string word)
         {
-            foreach (var ch in word)
-            {
-                Assert.True(WaitFor(() => !Locked(), 10), Screen());
-                var item = Quiz<WordBank>().words.Find(w => w.gameObject.activeSelf && w.bIsActive && w.strWord == ch.ToString());
-                Assert.Equal("", Do("tap " + PathTo(item)));
-            }
+            foreach (var ch in word) { Assert.True(WaitFor(() => !Locked()), Screen()); TapBank(ch.ToString()); }
         }
 
-        [Fact]
-        public void Scratch()
+        // Select (C, D): the examples are loaded once all can be tapped and one is right.
+        Diagram.QuizVocabularySelect Select()
         {
-            OpenQuiz0();
-            SeedWords(1);
-            Console.WriteLine(Do("tap objBtnQuiz"));
-            Assert.True(WaitFor(() => Shows("Vocabulary") && !Locked(), 10), Screen());
-            // B
-            Assert.True(WaitFor(() => !Locked(), 10), Screen());
-            Console.WriteLine(Do("tap " + PathOf("bee", true, "wordBank/lines_")));
-            Console.WriteLine(Do("tap items_0/textBox"));
-            Console.WriteLine(TapNext());
-            foreach (var cat in new[] { "C", "D" })
-            {
-                Assert.True(WaitFor(() => Quiz<Diagram.QuizVocabularySelect>() != null && Quiz<Diagram.QuizVocabularySelect>().items[0].btnItem.interactable, 10), Screen());
-                Engine.Run(0.5f);
-                Dump(cat);
-                var sel = Quiz<Diagram.QuizVocabularySelect>();
-                Console.WriteLine(Do("tap " + PathTo(sel.items.Find(i => !i.bIsCorrect).btnItem)));
-                Engine.Run(0.3f);
-                Dump(cat + " wrong");
-                Assert.True(WaitFor(() => sel.items[0].btnItem.interactable, 5));
-                Console.WriteLine(Do("tap " + PathTo(sel.items.Find(i => i.bIsCorrect).btnItem)));
-                Console.WriteLine(TapNext());
-            }
-            // E
-            Assert.True(WaitFor(() => Shows("Type the word.") && !Locked(), 10), Screen());
-            Dump("E");
-            TapLetters("ebe");
-            Engine.Run(0.2f);
-            Dump("E wrong 1");
-            Engine.Run(1.2f);
-            TapLetters("eeb");
-            Engine.Run(1.5f);
-            Dump("E wrong 2");
-            Console.WriteLine(TapNext());
-            // F
-            Assert.True(WaitFor(() => Shows("Listen and choose the word.") && !Locked(), 15), Screen());
-            Dump("F");
-            var snd = Quiz<Diagram.QuizVocabularySound>();
-            Console.WriteLine(Do("tap " + PathTo(snd.sentences.Find(i => !i.bIsCorrect && i.gameObject.activeSelf).imgBg)));
-            Engine.Run(2.5f);
-            Dump("F wrong");
-            Console.WriteLine(Do("tap " + PathTo(snd.sentences.Find(i => i.bIsCorrect).imgBg)));
-            Console.WriteLine(TapNext());
-            // S
-            Assert.True(WaitFor(() => Shows("Spell the word you hear.") && !Locked(), 10), Screen());
-            Dump("S");
-            TapLetters("wake");
-            Console.WriteLine(TapNext());
-            // Comprehension
-            Assert.True(WaitFor(() => Shows("What does the bee make?"), 10), Screen());
-            Engine.Run(1.5f);
-            Dump("Comp");
-            Console.WriteLine(Do("tap " + PathOf("Milk", true) + "/imgBg"));
-            Engine.Run(2.5f);
-            Dump("Comp wrong");
-            Console.WriteLine(Do("tap " + PathOf("Honey", true) + "/imgBg"));
-            Console.WriteLine(TapNext());
-            // TrueFalse
-            Assert.True(WaitFor(() => Shows("The bee flies to a blue flower."), 10), Screen());
-            Engine.Run(0.5f);
-            Dump("TF");
-            Console.WriteLine(Do("tap itemTrue/imgBg"));
-            Engine.Run(2f);
-            Console.WriteLine(Do("tap itemFalse/imgBg"));
-            Console.WriteLine(TapNext());
-            // Ordering
-            Assert.True(WaitFor(() => Shows("Put the sentences in order.") && !Locked(), 10), Screen());
-            Dump("Ord");
+            var sel = Quiz<Diagram.QuizVocabularySelect>();
+            Assert.True(WaitFor(() => sel.items.All(i => i.btnItem.interactable) && sel.items.Count(i => i.bIsCorrect) == 1, 5), Screen());
+            return sel;
+        }
+
+        void TapNext()
+        {
+            Assert.True(WaitFor(() => Screen().Contains("BookQuizDiagramScript/btnNext  [button]"), 15), Screen());
+            Assert.Equal("", Do("tap BookQuizDiagramScript/btnNext"));
+        }
+
+        void AnswerOrdering()
+        {
+            WaitShown("Put the sentences in order.");
             var order = new[] { "The bee wakes up.", "The bee flies to a red flower.", "The bee makes honey." };
             for (int i = 0; i < 3; i++)
             {
-                Assert.True(WaitFor(() => !Locked(), 10), Screen());
-                Console.WriteLine(Do("tap " + PathOf(order[i], true, "tfContentsItem")));
-                Console.WriteLine(Do("tap tfContentsBox/child_" + i));
+                Assert.True(WaitFor(() => !Locked()), Screen());
+                TapText(order[i]);
+                Assert.Equal("", Do("tap tfContentsBox/child_" + i));
             }
-            Console.WriteLine(TapNext());
-            Engine.Run(3f);
-            Dump("Result");
-            var fr = Quiz<BookQuizDiagramScript>().GetComponentInChildren<Lorleria.Main.FrameResult>(true);
-            Console.WriteLine("FR " + (fr == null ? "null" : PathTo(fr) + " " + fr.gameObject.activeSelf + " " + fr.gameObject.activeInHierarchy));
+            TapNext();
+        }
+
+        string Step(int i) => Quiz<Lorleria.QuizDiagram.LayoutVocaStep>().VocaStepInfos[i].GetComponentsInChildren<UnityEngine.UI.Image>()[0].sprite.name;
+
+        [Fact]
+        public void StartShowsIntroTitleAndStepsAndResumesAtTheNextQuestion()
+        {
+            Login();
+            Seed(1, 0);
+            OpenQuiz(1);
+            Assert.True(WaitFor(() => Screen().Contains("objQuizIntroComplete/introQuestionsInfo_1  \"9 Questions\"")), Screen());
+            WaitShown("Match the words with the pictures.");
+            Assert.True(Shows("Vocabulary") && Shows("The Busy Bee"), Screen());
+            Assert.Equal(6, Quiz<Lorleria.QuizDiagram.LayoutVocaStep>().VocaStepInfos.Count(s => s.gameObject.activeInHierarchy));
+            Assert.Equal("_spritesPicture_1", Step(0));      // current step
+            Assert.Equal("_spritesTyping_0", Step(3));       // a step to come
+            TapBank("bee");
+            Assert.Equal("", Do("tap items_0/textBox"));
+            Assert.True(WaitFor(() => Run(1).answers.Count(a => a.question == Run(1).answers[0].question) == 4), Screen());
+            Assert.Equal("", Do("call BookQuizDiagramScript.ClickBackBtn"));
+            Assert.Equal("", Do("tap Popup/BtnTwo"));
+            Assert.Equal(eScreenType.Main, AppManager.Instance.curScreen);
+
+            OpenQuiz(1);
+            WaitShown("Choose the right picture.");
+            Assert.Equal("_spritesPicture_2", Step(0));      // done
+            Assert.Equal("_spritesPicture_1", Step(1));
+        }
+
+        [Fact]
+        public void EachQuestionTypeTakesARightAnswerAfterAWrongOne()
+        {
+            Login();
+            Seed(1, 0);                                       // each word question asks one word
+            OpenQuiz(1);
+            // match: a wrong word plays the wrong sound and goes back to the bank
+            WaitShown("Match the words with the pictures.");
+            TapBank("red");
+            Assert.Equal("", Do("tap items_0/textBox"));
+            Assert.Equal("sound_studycommon_sfx_wrong", AppManager.Instance.activeEffectNoOneShot.clip.name);
+            Assert.True(WaitFor(() => !Locked() && Shows("?")), Screen());
+            TapBank("bee");
+            Assert.Equal("", Do("tap items_0/textBox"));
+            TapNext();
+            // select a picture (C: the meaning asked, words to pick), a word (D: the word asked, pictures to pick)
+            foreach (var wrongFirst in new[] { false, true })
+            {
+                WaitShown(wrongFirst ? "Choose the right word." : "Choose the right picture.");
+                if (wrongFirst) Tap(Select().items.First(i => !i.bIsCorrect).btnItem);
+                Tap(Select().items.First(i => i.bIsCorrect).btnItem);
+                TapNext();
+            }
+            // typing: a second wrong word shows the answer and the retry button
+            WaitShown("Type the word.");
+            Assert.DoesNotContain("btnRetryQuiz", Screen());
+            TapLetters("ebe");
+            Assert.True(WaitFor(() => !Locked() && Quiz<WordBank>().words.All(w => w.bIsActive), 5), Screen());
+            TapLetters("eeb");
+            Assert.True(WaitFor(() => Screen().Contains("btnRetryQuiz  [button]") && Screen().Contains("objLayoutCorrect/correctTextBox/textWord  \"bee\"")), Screen());
+            TapNext();
+            // sound: the word is read, its meaning is picked
+            WaitShown("Listen and choose the word.");
+            Tap(Quiz<Diagram.QuizVocabularySound>().sentences.First(i => i.bIsCorrect).imgBg);
+            TapNext();
+            WaitShown("Spell the word you hear.");
+            TapLetters("wake");
+            TapNext();
+            // comprehension: a wrong sentence, then the right one; true / false
+            WaitShown("What does the bee make?");
+            TapText("Milk", "/imgBg");
+            Assert.True(WaitFor(() => Quiz<Diagram.QuizComprehension>().sentences[0].imgBg.GetComponent<UnityEngine.UI.Button>().interactable, 5));
+            TapText("Honey", "/imgBg");
+            TapNext();
+            WaitShown("The bee flies to a blue flower.");
+            Assert.Equal("", Do("tap itemFalse/imgBg"));
+            TapNext();
+            AnswerOrdering();
+
+            Assert.True(WaitFor(() => Run(1).ended), Screen());
+            var got = Run(1).answers.Skip(Run(1).answers.Count - 9).ToList();   // true/false (8th) resends the comprehension's value
+            Assert.Equal(new[] { "bee", "bee", "bee", "bee", "bee", "wake", "1", "Ordering Complete" }, got.Where((a, i) => i != 7).Select(a => a.value));
+            Assert.Equal(new[] { 1, 0, 1, 2, 0, 0, 1, 0, 0 }, got.Select(a => a.wrongCount));
+        }
+
+        [Fact]
+        public void FillInThenNextQuestionThenTheEndLeadsToTheDiagramIntroWhenTheBookIsNotComplete()
+        {
+            Login();
+            var book = Server.Users.Find(u => u.id == "kid2").State.Book(3);
+            book.status = "2";                                // book 3 read to its end: its quiz is next
+            OpenQuiz(3, "objBtnContinue");
+            // vocabulary (book 1 has none): each sentence's blank from the word bank; a wrong word goes back
+            Assert.True(WaitFor(() => Screen().Contains("objQuizIntro/introQuestionsInfo_0  \"5 Questions\"")), Screen());
+            WaitShown("Fill in the blanks with the right words.");
+            Assert.True(Shows("1-4"), Screen());                // question number "1-n"
+            var word = new Dictionary<string, string> { ["a white or gray shape in the sky"] = "cloud", ["water that falls from clouds"] = "rain",
+                ["the star that gives us light"] = "sun", ["colored arcs in the sky"] = "rainbow" };
+            for (int i = 0; i < 4; i++)
+            {
+                var desc = Screen().Split('\n').First(l => l.Contains("quizVocabulary/items_" + i + "/textVocaDesc")).Split('"')[1].Trim();
+                foreach (var w in i == 0 ? new[] { word[desc] == "sun" ? "rain" : "sun", word[desc] } : new[] { word[desc] })
+                {
+                    Assert.True(WaitFor(() => !Locked()), Screen());
+                    TapBank(w);
+                    Assert.Equal("", Do("tap quizVocabulary/items_" + i + "/textBox"));
+                }
+            }
+            TapNext();
+            WaitShown("What do clouds bring?");
+            TapText("Rain", "/imgBg");
+            TapNext();
+            Assert.True(WaitFor(() => Screen().Contains("BookQuizDiagramScript/objDiagramIntro")), Screen());
+            Assert.True(Shows("Rain and Sun") && Run(3).ended && book.status == "3", Screen());
+            Assert.Equal(new[] { "cloud:1", "rain:0", "sun:0", "rainbow:0", "cloud,rain,sun,rainbow:1", "2:0" },  // each word, all words, comprehension
+                Run(3).answers.Select(a => a.value + ":" + a.wrongCount));
+        }
+
+        [Fact]
+        public void ResultTakesALikeTheBookDetailAQuizAgainAndAReadAgain()
+        {
+            Login();
+            Seed(1, 8);
+            OpenQuiz(1);
+            AnswerOrdering();
+            Assert.True(WaitFor(() => Shows("Result") && Screen().Contains("objResult/objLikeBtn  [button]")), Screen());
+            Assert.True(Shows("Tiny Explorers") && Shows("1:35"), Screen());   // series, reading time
+            var book = Server.Users.Find(u => u.id == "kid2").State.books[1];
+            Assert.Equal("", Do("tap objResult/objLikeBtn"));
+            Assert.True(WaitFor(() => book.like == 0 && Screen().Contains("objResult/textLikeCnt  \"0\"")), Screen());
+
+            Assert.Equal("", Do("tap objResult/objBookDetailBtn"));
+            Assert.True(WaitFor(() => Screen().Contains("PopupBookDetail/BookDetailScript") && Shows("Ana Reed")), Screen());
+            Assert.Equal("", Do("call AppManager.EventBackButton"));
+            Assert.True(WaitFor(() => !AppManager.Instance.objPopupBookDetail.activeSelf && Shows("Result")), Screen());
+
+            int runs = Server.Users.Find(u => u.id == "kid2").State.runs.Count;
+            Assert.Equal("", Do("tap objResult/objQuizBtn"));
+            Assert.True(WaitFor(() => Shows("9 Questions")), Screen());
+            WaitShown("Match the words with the pictures.");
+            Assert.True(Server.Users.Find(u => u.id == "kid2").State.runs.Count > runs && !Run(1).ended, "no new quiz run");
+
+            Seed(1, 8);
+            Assert.Equal("", Do("call BookQuizDiagramScript.ClickBackBtn"));
+            Assert.Equal("", Do("tap Popup/BtnTwo"));
+            OpenQuiz(1);
+            AnswerOrdering();
+            Assert.True(WaitFor(() => Screen().Contains("objResult/objReadBtn  [button]")), Screen());
+            Assert.Equal("", Do("tap objResult/objReadBtn"));
+            Assert.True(WaitFor(() => AppManager.Instance.curScreen == eScreenType.EbookViewer), Screen());
+        }
+
+        [Fact]
+        public void LeavingAsksFirstAndNoStays()
+        {
+            Login();
+            OpenQuiz(1);
+            WaitShown("Match the words with the pictures.");
+            Assert.Equal("", Do("call BookQuizDiagramScript.ClickBackBtn"));
+            Assert.True(WaitFor(() => Shows("Do you want to stop and leave this book?") && Screen().Contains("Popup/BtnTwo")), Screen());
+            Assert.Equal("", Do("tap Popup/BtnOne"));
+            Assert.True(Shows("Match the words with the pictures.") && AppManager.Instance.curScreen == eScreenType.BookQuizDiagram, Screen());
+            Assert.Equal("", Do("call BookQuizDiagramScript.ClickBackBtn"));
+            Assert.Equal("", Do("tap Popup/BtnTwo"));
+            Assert.True(WaitFor(() => AppManager.Instance.curScreen == eScreenType.Main && Screen().Contains("UIRoot/Main")), Screen());
+            Assert.False(Run(1).ended);
         }
     }
 }

@@ -96,22 +96,18 @@ namespace Lorleria
             search.GetComponentInChildren<Common.FrameTopics>(true).prefabTopicItem.transform.GetChild(0);
             Common.ComboBox comboCourse = search.GetComponentInChildren<Common.ComboBox>(true);
             for (int i = 0; i < 3; i++) comboCourse.items.Add(comboCourse.itemContainer.transform.GetChild(i).gameObject);
-            // 장면: 코스 화면의 objMyDiagram / objMyVoca 창 아래 DiagramScript / VocabularyScript
+            // 장면: 코스 화면의 objMyDiagram / objMyVoca 창 아래 DiagramScript / VocabularyScript, 단어장 책 목록은 스크롤 안에
             Transform course = AddView<CourseScript>(uiRoot, eScreenType.BookCourse).transform;
             NewChild("DiagramScript", course.Find("objMyDiagram")).AddComponent<DiagramScript>();
-            NewChild("VocabularyScript", course.Find("objMyVoca")).AddComponent<VocabularyScript>();
+            Transform voca = NewChild("VocabularyScript", course.Find("objMyVoca")).AddComponent<VocabularyScript>().transform;
+            voca.Find("comboBoxTitle/itemContainer").SetParent(voca.Find("scrollRectComboBox"));
             AddView<CollectionScript>(uiRoot, eScreenType.BookCollection);
             AddView<BookQuizDiagramScript>(uiRoot, eScreenType.BookQuizDiagram);
-            // 장면: 뷰어의 AudioSource 와 인스펙터 연결 (페이지 슬라이더 -> OnPageSliderValueChanged, 배속 토글, 줌 팝업, 핀치 이미지), 단어 상자 프리팹은 꺼진 채
+            // 장면: 뷰어의 AudioSource 와 인스펙터 연결 (페이지 슬라이더 -> OnPageSliderValueChanged, 배속 토글, 핀치 이미지)
             EbookViewerScript ebook = eBookViewerScript = AddView<EbookViewerScript>(uiRoot, eScreenType.EbookViewer);
             ebook.gameObject.AddComponent<AudioSource>();
-            ebook.prefabWordSaveSoundBox.SetActive(false);
             ebook.pageSlider.onValueChanged.AddListener(_ => ebook.OnPageSliderValueChanged());
             ebook.objToggleSpeed.GetComponent<ToggleAudioSpeed>().ebookViewerScript = ebook;
-            PopupPageZoom zoom = ebook.objPageZoomSlider.GetComponent<PopupPageZoom>();
-            zoom.ebookViewerScript = ebook;
-            zoom.firstPageObj = ebook.transform.Find("pcPageObjs_0").GetComponent<EbookPageObject>();
-            zoom.secondPageObj = ebook.transform.Find("pcPageObjs_1").GetComponent<EbookPageObject>();
             foreach (PinchAndDragImage pinch in ebook.GetComponentsInChildren<PinchAndDragImage>(true)) pinch.ebookViewerScript = ebook;
             AddView<SettingScript>(uiRoot, eScreenType.Setting);
             webviewScript = AddView<WebviewScript>(uiRoot, eScreenType.Webview);

@@ -146,7 +146,7 @@ namespace Diagram
             }
 
             Debug.Log("CompleteQuestion _bIsSendPacket " + _bIsSendPacket);
-            StartCoroutine(CoCompleteQuestion(_bIsSendPacket, audioPlayMode == EnumTypes.DiagramAudioPlayMode.Manual ? _OnComplete : null));
+            StartCoroutine(CoCompleteQuestion(_bIsSendPacket, audioPlayMode != EnumTypes.DiagramAudioPlayMode.Manual ? _OnComplete : null));
             if (_bIsSendPacket)
             {
                 RequestBookDiagramEnd(delegate
