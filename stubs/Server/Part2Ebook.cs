@@ -10,6 +10,7 @@ namespace Lorleria.Server
     public partial class BookState
     {
         public int readIndex;                        // the current reading (0 = none yet); urlBookEnd closes it
+        public int lastReadIndex;                    // the reading before it: a page turn of it may still be on its way
         public List<int> sessionPages = new List<int>();   // pages read in the current reading (readPages: ever read)
         public bool readEnded, quizDone, diagramDone, justCompleted;
         public int rewardStar, rewardTrophy, missionStar, missionTrophy;
@@ -77,7 +78,7 @@ namespace Lorleria.Server
         (Book b, BookState s) Reading(User u, JToken read)
         {
             int idx = Int(read, "readIndex") ?? 0;
-            var kv = u.State.books.FirstOrDefault(x => idx != 0 && x.Value.readIndex == idx);
+            var kv = u.State.books.FirstOrDefault(x => idx != 0 && (x.Value.readIndex == idx || x.Value.lastReadIndex == idx));
             if (kv.Value == null) throw new ApiError("030001", "This reading was not started.");
             return (FindBook(kv.Key), kv.Value);
         }
@@ -158,6 +159,7 @@ namespace Lorleria.Server
                     bool fresh = s.readEnded || Reached(s, "2");
                     s.sessionPages = fresh ? new List<int>() : s.readPages.ToList();
                     if (fresh) s.lastPage = 0;
+                    s.lastReadIndex = s.readIndex;
                     s.readIndex = NextId();
                     s.readEnded = false;
                 }
@@ -185,7 +187,7 @@ namespace Lorleria.Server
             Map("urlBookRead", (req, u) =>
             {
                 var (b, s) = Reading(u, req["read"]);
-                // a page past the end is left out (after "read again" the viewer's progress units double and it may ask for one)
+                // a page past the end is left out
                 var pageIn = Ints(req, "read", "pageIn", "pageNumberList").Where(p => p >= 0 && p < b.pages.Count).ToList();
                 if (pageIn.Count == 0) throw new ApiError("030002", "This page is not in the book.");
                 var outIds = Ints(req, "read", "pageOut", "pageOutList");

@@ -95,6 +95,7 @@ namespace Lorleria.Tests
             Assert.Equal("", Do("call ToggleAudioSpeed.ClickToggleSpeed 3"));
             Assert.Contains("objToggleSpeed/textAudioSpeed  \"1.5x\"", Screen());
             Assert.Equal(1.5f, Audio.pitch);
+            Assert.True(WaitFor(() => !Audio.isPlaying, 5)); // the right-hand page ended
             Assert.Equal("", Do("tap objBtnToggleAutoPlayOff"));
             Assert.Contains("objBtnToggleAutoPlayOn  [button]", Screen());
             Assert.True(WaitFor(() => Shows("imgPage01/Look  [button]") && Audio.clip.name == "Page2" && Audio.isPlaying, 8), "auto-play did not turn the page");
@@ -203,6 +204,7 @@ namespace Lorleria.Tests
             Assert.True(WaitFor(() => Shows("objBtnPause  [button]") && !Shows("objResult")), Screen());
             Assert.Contains("pcPageObjs_0/objHorizonMode/imgPage01/The  [button]", Screen());
             Assert.True(book.readIndex != reading && !book.readEnded && V.pageSlider.value < 2);
+            Assert.True(WaitFor(() => Shows("imgPage01/The  [button]") && V.tfContainerPageProgress.childCount == 3, 3), "progress markers doubled");
 
             FinishToResult();
             Assert.Equal("", Do("tap objResult/objQuizBtn"));
@@ -232,7 +234,7 @@ namespace Lorleria.Tests
 
             Assert.Contains("EbookViewerScript/objBtnSwitchingScreen", Screen());
             Assert.Equal("", Do("call EbookViewerScript.EnableEbookSetting true"));
-            Assert.True(WaitFor(() => Shows("uiToggleTwoPage  [toggle on]"), 2), Screen());
+            Assert.True(WaitFor(() => Shows("uiToggleTwoPage  [toggle off]"), 2), Screen());
             Assert.Equal("", Do("call EbookViewerScript.ClickToggleLandscapeMode false"));
             Assert.True(AppManager.Instance.bIsPortraitMode && UnityEngine.Screen.orientation == ScreenOrientation.Portrait);
             Assert.Equal("", Do("call EbookViewerScript.EnableEbookSetting false"));
@@ -243,6 +245,7 @@ namespace Lorleria.Tests
             Assert.DoesNotContain(3, Book(3).readPages);
 
             Assert.Equal("", Do("call EbookViewerScript.EnableEbookSetting true"));
+            Assert.Contains("uiToggleTwoPage  [toggle on]", Screen());
             Assert.Equal("", Do("call EbookViewerScript.ClickToggleLandscapeMode true"));
             Assert.Equal("", Do("call EbookViewerScript.EnableEbookSetting false"));
             Assert.True(WaitFor(() => Shows("objHorizonMode/imgPageLandscapeMode01/Look  [button]") && Shows("imgPageLandscapeMode02/Rain  [button]"), 5), Screen());

@@ -33,13 +33,13 @@ namespace Lorleria.Tests
             return got;
         }
 
-        // Answers as the app sends them: every item of the first FULL questions, all words but the first of the later word questions.
+        // Answers as the app sends them: every item of the first FULL questions, all words but the first of the later word questions (spelling: none).
         void Seed(int book, int full)
         {
             int run = Post(Constants.urlBookStemQuizStart, new RequestDao { bookIndex = book }).quiz.quizIndex;
             var qs = Post(Constants.urlBookStemQuiz, new RequestDao { bookIndex = book }).quiz.questionList;
             for (int n = 0; n < qs.Count; n++)
-                foreach (var i in qs[n].type == "VocabularyP" ? qs[n].itemList.Skip(n < full ? 0 : 1) : n < full ? new[] { new QuizItemListDao() } : new QuizItemListDao[0])
+                foreach (var i in qs[n].type == "VocabularyP" ? qs[n].itemList.Skip(n < full ? 0 : qs[n].category == "S" ? 2 : 1) : n < full ? new[] { new QuizItemListDao() } : new QuizItemListDao[0])
                     Post(Constants.urlBookStemQuizAnswer, new RequestDao { quiz = new RequestBookQuizDao { quizIndex = run, questionIndex = qs[n].idx, itemIndex = i.idx, value = i.word } });
         }
 
@@ -175,8 +175,15 @@ namespace Lorleria.Tests
             WaitShown("Listen and choose the word.");
             Tap(Quiz<Diagram.QuizVocabularySound>().sentences.First(i => i.bIsCorrect).imgBg);
             TapNext();
-            WaitShown("Spell the word you hear.");
-            TapLetters("wake");
+            WaitShown("Spell the word you hear.");                // two words: Next only after both
+            var typing = Quiz<Diagram.QuizVocabularyTyping>();
+            var spelt = new List<string> { typing.correctTextBox.textWord.text };
+            TapLetters(spelt[0]);
+            Assert.True(WaitFor(() => Screen().Contains("BookQuizDiagramScript/btnNextSub  [button]"), 15) && !Screen().Contains("btnNext  [button]"), Screen());
+            Assert.Equal("", Do("tap BookQuizDiagramScript/btnNextSub"));
+            Assert.True(WaitFor(() => !Locked() && typing.correctTextBox.textWord.text != spelt[0]), Screen());
+            spelt.Add(typing.correctTextBox.textWord.text);
+            TapLetters(spelt[1]);
             TapNext();
             // comprehension: a wrong sentence, then the right one; true / false
             WaitShown("What does the bee make?");
@@ -190,9 +197,9 @@ namespace Lorleria.Tests
             AnswerOrdering();
 
             Assert.True(WaitFor(() => Run(1).ended), Screen());
-            var got = Run(1).answers.Skip(Run(1).answers.Count - 9).ToList();   // true/false (8th) resends the comprehension's value
-            Assert.Equal(new[] { "bee", "bee", "bee", "bee", "bee", "wake", "1", "Ordering Complete" }, got.Where((a, i) => i != 7).Select(a => a.value));
-            Assert.Equal(new[] { 1, 0, 1, 2, 0, 0, 1, 0, 0 }, got.Select(a => a.wrongCount));
+            var got = Run(1).answers.Skip(Run(1).answers.Count - 10).ToList();   // true/false (9th) resends the comprehension's value
+            Assert.Equal(new[] { "bee", "bee", "bee", "bee", "bee", spelt[0], spelt[1], "1", "Ordering Complete" }, got.Where((a, i) => i != 8).Select(a => a.value));
+            Assert.Equal(new[] { 1, 0, 1, 2, 0, 0, 0, 1, 0, 0 }, got.Select(a => a.wrongCount));
         }
 
         [Fact]

@@ -276,12 +276,12 @@ namespace Lorleria
                 canvasGroupEbookSetting.gameObject.SetActive(true);
                 canvasGroupEbookSetting.alpha = 0;
 
-                if (AppManager.Instance.bIsMobilePhone && AppManager.Instance.bIsPortraitMode)
+                if (AppManager.Instance.bIsMobilePhone && !AppManager.Instance.bIsPortraitMode)
                 {
                     uiToggleTwoPage.GetComponent<Animator>().SetTrigger("ToggleOFF");
                     uiToggleTwoPage.GetComponent<Toggle>().isOn = false;
                 }
-                else if (AppManager.Instance.bIsMobilePhone && !AppManager.Instance.bIsPortraitMode)
+                else if (AppManager.Instance.bIsMobilePhone && AppManager.Instance.bIsPortraitMode)
                 {
                     uiToggleTwoPage.GetComponent<Animator>().SetTrigger("ToggleON");
                     uiToggleTwoPage.GetComponent<Toggle>().isOn = true;

@@ -384,7 +384,7 @@ namespace Diagram
                 if (_totalCnt < quizVocabularySelect.totalItemCnt)
                     _bCheck = false;
             }
-            else if (_category.ToUpper().Equals("E"))
+            else if (_category.ToUpper().Equals("E") || _category.ToUpper().Equals("S"))
             {
                 if (_totalCnt < quizVocabularyTyping.totalItemCnt)
                     _bCheck = false;

@@ -411,7 +411,6 @@ namespace Lorleria
                             if (currentPageObjectIndex < pageObjectTotalCount - 1)
                             {
                                 currentPageObjectIndex++;
-                                currentPageIndex = currentPageObjectIndex * pageCountOnScreen;
 
                                 thisAudioSource.Stop();
                                 int _pageIndex = currentPageObjectIndex * pageCountOnScreen;
@@ -426,7 +425,6 @@ namespace Lorleria
                             if (currentPageObjectIndex <= pageObjectTotalCount - 1)
                             {
                                 currentPageObjectIndex++;
-                                currentPageIndex = currentPageObjectIndex * pageCountOnScreen;
 
                                 thisAudioSource.Stop();
                                 int _pageIndex = currentPageObjectIndex * pageCountOnScreen;

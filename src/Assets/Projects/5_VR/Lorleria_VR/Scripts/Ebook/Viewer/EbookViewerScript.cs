@@ -482,7 +482,7 @@ namespace Lorleria
 			Debug.Log("CoMakePageObject03 bIsDataCashing " + this.bIsDataCashing.ToString());
 			
 			#region 00. Make Progress Unit
-			if(!this.bIsCashingBookData) 
+			if(this.listPageProgressUnit.Count == 0) 
 			{
 				float _unitLength = (float)this.pageSlider.GetComponent<RectTransform>().rect.width / (float)(this.pageTotalCount - 1);				
 				Debug.Log("_unitLength " + _unitLength.ToString());
