@@ -1,5 +1,5 @@
 // Part of the server replacement (stand-in for the Lorleria backend): book zips, generated media (PNG, silent MP3)
-// under /files/, and the download authorisation code (parents' consent for mobile data).
+// under /files/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,15 +32,6 @@ namespace Lorleria.Server
                 if (b == null) return null;
                 var key = b.isbn + "/" + b.version;
                 return zips.TryGetValue(key, out var z) ? z : zips[key] = BookZip(b);
-            });
-
-            Map("DonwloadAuthCodeURL", (req, u) =>
-            {
-                var code = (string)req["auth"]?["code"] ?? "";
-                string rc = u.parentCode == "" ? "500020" : code == u.parentCode ? "00" : "500040";
-                if (rc == "00") u.State.lte = (string)req["auth"]?["changeStatus"] == "Y" ? "Y" : "N";
-                var msg = rc == "00" ? "Confirmed." : rc == "500020" ? "No parent is registered for this account." : "The code is incorrect. Please try again.";
-                return new { auth = new { authStatus = u.State.lte, resultCode = rc, msg } };
             });
         }
 

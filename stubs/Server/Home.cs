@@ -105,7 +105,7 @@ namespace Lorleria.Server
             var owned = Owned(u).ToList();
             var series = SeriesList.Where(s => owned.Any(b => b.series == s.code)).ToList();
             var words = owned.Where(b => StateOf(u, b).Complete == 1).SelectMany(b => b.pages)
-                .SelectMany(p => p.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Select(w => w.Trim('.', ',', '!', '?').ToLowerInvariant()).Distinct().Count();
+                .SelectMany(Words).Select(w => w.Trim('.', ',', '!', '?').ToLowerInvariant()).Distinct().Count();
             var end = u.tickets.Where(t => t.Active).Select(t => (DateTime?)t.End).Max();
             return new JObject
             {

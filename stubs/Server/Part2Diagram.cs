@@ -1,6 +1,6 @@
 // Part of the server replacement (stand-in for the Lorleria backend): a book's diagram (data/diagrams.json), its sessions,
 // answers and settings kept per user, My Diagram, the languages, the diagram zip (Diagram.json as the app's DiagramClientData
-// reads it, made from the data) and the parents' consent for mobile-data downloads (ask, cancel).
+// reads it, made from the data) and the parents' consent for mobile-data downloads (ask, check, cancel).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -129,6 +129,9 @@ namespace Lorleria.Server
         static string Setting(JObject req, string name, string[] allowed) =>
             allowed.Contains(Str(req, name)) ? Str(req, name) : throw new ApiError("060004", "This setting is not supported.");
 
+        const string NoParent = "No parent is registered for this account.";
+        static object AuthReply(User u, string rc, string msg) => new { auth = new { authStatus = u.State.lte, resultCode = rc, msg } };
+
         void MapDiagram()
         {
             diagrams = Load<DiagramData>("diagrams.json") ?? new DiagramData();
@@ -203,17 +206,19 @@ namespace Lorleria.Server
                 return new { myDiagram = new JObject { ["diagramList"] = list, ["locale"] = u.State.myDiagramLocale, ["play"] = u.State.myDiagramPlay } };
             });
 
-            // Mobile-data downloads: a parent's code is asked for (checked by DonwloadAuthCodeURL); cancel turns the consent off.
-            Map("DonwloadAuthURL", (req, u) => new
+            // Mobile-data downloads: a parent's code is asked for and checked; cancel turns the consent off.
+            Map("DonwloadAuthURL", (req, u) => u.parentCode == "" ? AuthReply(u, "500020", NoParent) : AuthReply(u, "00", "Enter the code your parent gave you."));
+            Map("DonwloadAuthCodeURL", (req, u) =>
             {
-                auth = u.parentCode == ""
-                    ? new { authStatus = u.State.lte, resultCode = "500020", msg = "No parent is registered for this account." }
-                    : new { authStatus = u.State.lte, resultCode = "00", msg = "Enter the code your parent gave you." }
+                if (u.parentCode == "") return AuthReply(u, "500020", NoParent);
+                if ((string)req["auth"]?["code"] != u.parentCode) return AuthReply(u, "500040", "The code is incorrect. Please try again.");
+                u.State.lte = (string)req["auth"]?["changeStatus"] == "Y" ? "Y" : "N";
+                return AuthReply(u, "00", "Confirmed.");
             });
             Map("DonwloadAuthCodeCancelURL", (req, u) =>
             {
                 u.State.lte = "N";
-                return new { auth = new { authStatus = u.State.lte, resultCode = "00", msg = "" } };
+                return AuthReply(u, "00", "");
             });
         }
     }

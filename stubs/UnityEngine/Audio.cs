@@ -65,16 +65,7 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
-        [NonSerialized] float oneShotLeft;
-        public bool isPlaying => _playing || oneShotLeft > 0;
-
-        // Plays over the current clip without touching clip/time; isPlaying stays true until it ends.
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-            if (clip == null || go is null || !isActiveAndEnabled) return;
-            oneShotLeft = Math.Max(oneShotLeft, clip.length / Math.Max(pitch, 0.01f));
-            if (!playing.Contains(this)) playing.Add(this);
-        }
+        public bool isPlaying => _playing;
 
         public void Play()
         {
@@ -84,20 +75,19 @@ namespace UnityEngine
         }
         public void Pause() => _playing = false;
         public void UnPause() { if (_clip != null) Play(); }
-        public void Stop() { _playing = false; time = 0; oneShotLeft = 0; }
+        public void Stop() { _playing = false; time = 0; }
 
         // Advances playing sources with real (unscaled) time times pitch; a clip that reaches its end stops.
         static void Tick(float dt)
         {
             foreach (var s in playing.ToArray())
             {
-                if (s != null) s.oneShotLeft = Math.Max(0, s.oneShotLeft - dt);
-                if (s == null || !s.isActiveAndEnabled) { if (s is not null) { s._playing = false; s.oneShotLeft = 0; } playing.Remove(s); continue; }
-                if (!s._playing || s._clip == null) { s._playing = false; if (s.oneShotLeft <= 0) playing.Remove(s); continue; }
+                if (s == null || !s.isActiveAndEnabled) { if (s is not null) s._playing = false; playing.Remove(s); continue; }
+                if (!s._playing || s._clip == null) { s._playing = false; playing.Remove(s); continue; }
                 s.time += dt * s.pitch;
                 if (s.time < s._clip.length) continue;
                 if (s.loop && s._clip.length > 0) s.time %= s._clip.length;
-                else { s._playing = false; s.time = 0; if (s.oneShotLeft <= 0) playing.Remove(s); }
+                else { s._playing = false; s.time = 0; playing.Remove(s); }
             }
         }
     }

@@ -27,8 +27,6 @@ namespace UnityEngine
         public static readonly Dictionary<string, string> FillParents = new Dictionary<string, string>();
         // "Script.field" whose object the scene saves hidden (the code shows it when needed).
         public static readonly HashSet<string> FillHidden = new HashSet<string>();
-        // Exceptions caught in messages, coroutines, Post()ed callbacks (logged, and the loop goes on, as in Unity).
-        public static readonly List<Exception> Exceptions = new List<Exception>();
 
         internal static readonly List<Transform> roots = new List<Transform>();
         public static IReadOnlyList<GameObject> Roots => roots.ConvertAll(t => t.go);
@@ -55,9 +53,7 @@ namespace UnityEngine
             float dt = lastReal < 0 ? 1f / 60 : (float)Math.Min(now - lastReal, 1.0 / 3);
             lastReal = now;
             frame++;
-            Time.frameCount = frame;
             Time.unscaledDeltaTime = dt;
-            Time.unscaledTime += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
             Input.BeginFrame();
@@ -127,7 +123,6 @@ namespace UnityEngine
             Time.timeScale = 1; Time.time = 0; Time.deltaTime = 0;
             Input.pending.Clear(); Input.EndFrame();
             AudioSource.playing.Clear();
-            Exceptions.Clear();
             OnReset?.Invoke();
         }
         // plugins clear their own pending work (tweens, delayed calls, waits) here
@@ -171,7 +166,6 @@ namespace UnityEngine
         public static void LogException(Exception e)
         {
             while (e is TargetInvocationException && e.InnerException is not null) e = e.InnerException;
-            Exceptions.Add(e);
             Console.WriteLine(e);
         }
 
@@ -564,8 +558,6 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => Engine.RealTime;
         public static float timeScale { get; set; } = 1f;
     }

@@ -81,12 +81,6 @@ namespace UnityEngine
             foreach (var c in g.comps) if (c is T t) r.Add(t);
             foreach (var k in g.transform.kids.ToArray()) Collect(k.go, inactive, r);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t is not null; t = t._parent)
-                foreach (var c in t.go.comps) if (c is T r) return r;
-            return default;
-        }
     }
 
     public partial class Component : Object
@@ -101,7 +95,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     public partial class Behaviour : Component

@@ -52,10 +52,7 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
         public static void DeleteAll() { Prefs.Clear(); Save(); }
     }
 
@@ -261,9 +258,8 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name };
+            new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name };
     }
 
     public partial class Material : Object { }
@@ -272,7 +268,6 @@ namespace UnityEngine
     {
         internal readonly List<string> triggers = new List<string>();
         public void SetTrigger(string name) { if (!triggers.Contains(name)) triggers.Add(name); }
-        public void ResetTrigger(string name) => triggers.Remove(name);
         public void Rebind() => triggers.Clear();
         public void StopPlayback() { }
     }
@@ -286,14 +281,12 @@ namespace UnityEngine
     public partial class Canvas : Behaviour
     {
         public bool overrideSorting { get; set; }
-        public int sortingOrder { get; set; }
     }
 
     public partial class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public static partial class RectTransformUtility
@@ -342,8 +335,6 @@ namespace UnityEngine.Pool
         }
 
         public int CountAll { get; private set; }
-        public int CountInactive => free.Count;
-        public int CountActive => CountAll - CountInactive;
 
         public T Get()
         {

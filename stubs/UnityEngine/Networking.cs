@@ -44,7 +44,6 @@ namespace UnityEngine.Networking
 
     public partial class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() { done = true; completed?.Invoke(this); }
     }
@@ -71,7 +70,6 @@ namespace UnityEngine.Networking
         public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public long responseCode { get; private set; }
         public string error { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
         public bool isDone { get; private set; }
@@ -86,7 +84,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (op is not null) return op;
-            op = new UnityWebRequestAsyncOperation { webRequest = this };
+            op = new UnityWebRequestAsyncOperation();
             Task.Run(Send);
             return op;
         }
@@ -138,7 +136,6 @@ namespace UnityEngine.Networking
             catch (Exception e) { res = Result.ConnectionError; err = e.Message; }
             Engine.Post(() =>
             {
-                responseCode = code;
                 if (downloadHandler is not null) downloadHandler.bytes = body ?? new byte[0];
                 result = res;
                 error = err;

@@ -74,10 +74,8 @@ namespace TMPro
             get => _text;
             set { var v = value ?? ""; if (v == _text) return; _text = v; onValueChanged.Invoke(v); }
         }
-        public void SetTextWithoutNotify(string value) => _text = value ?? "";
         public bool isFocused { get; private set; }
         public void ActivateInputField() { isFocused = true; Select(); }
-        public void DeactivateInputField() => isFocused = false;
     }
 
     public static partial class TMPro_ExtensionMethods

@@ -12,7 +12,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
         public Vector3 localEulerAngles { get; set; }
-        public Vector3 eulerAngles { get => _parent is null ? localEulerAngles : _parent.eulerAngles + localEulerAngles; set => localEulerAngles = _parent is null ? value : value - _parent.eulerAngles; }
         public Vector3 position
         {
             get => _parent is null ? localPosition : _parent.position + localPosition;
@@ -32,7 +31,6 @@ namespace UnityEngine
         public bool IsChildOf(Transform p) { for (var t = this; t is not null; t = t._parent) if (t == p) return true; return false; }
 
         internal List<Transform> Siblings => _parent?.kids ?? (go.asset ? null : Engine.roots);
-        public int GetSiblingIndex() => Siblings?.IndexOf(this) ?? 0;
         public void SetSiblingIndex(int index)
         {
             var s = Siblings;

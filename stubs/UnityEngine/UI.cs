@@ -14,14 +14,12 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> calls = new List<Delegate>();
         public void RemoveAllListeners() => calls.Clear();
-        public int GetListenerCount() => calls.Count;
     }
 
     [Serializable]
     public partial class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
     }
 
@@ -29,7 +27,6 @@ namespace UnityEngine.Events
     public partial class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) a(arg0); }
     }
 }
@@ -125,7 +122,6 @@ namespace UnityEngine.UI
         bool _isOn;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
         public bool isOn { get => _isOn; set { if (_isOn == value) return; _isOn = value; onValueChanged.Invoke(value); } }
-        public void SetIsOnWithoutNotify(bool value) => _isOn = value;
     }
 
     public partial class Slider : Selectable
@@ -148,7 +144,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public void SetValueWithoutNotify(float v) => _value = Mathf.Clamp(v, minValue, maxValue);
     }
 
     public partial class Scrollbar : Selectable
@@ -171,7 +166,6 @@ namespace UnityEngine.UI
         Vector2 _pos = new Vector2(0, 1);
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         public Scrollbar horizontalScrollbar { get; set; }
-        public Scrollbar verticalScrollbar { get; set; }
         public Vector2 normalizedPosition
         {
             get => _pos;
@@ -206,9 +200,7 @@ namespace UnityEngine.UI
     {
         public float spacing { get; set; }
         public bool childControlWidth { get; set; } = true;
-        public bool childControlHeight { get; set; } = true;
         public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
     }
 
     public partial class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }

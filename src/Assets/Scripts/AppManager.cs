@@ -298,19 +298,20 @@ namespace Lorleria
         #region Sound
         public void PlayEffect(string _key, float _volume = 1f, Action _onEnd = null)
         {
-            AudioClip clip = Resources.Load<AudioClip>(_key);
-            audioEffect.clip = clip;
-            audioEffect.volume = _volume;
-            audioEffect.Play();
-            if (_onEnd != null) StartCoroutine(CoWaitSound(clip.length, _onEnd));
+            PlayEffectOn(audioEffect, _key, _volume, _onEnd);
         }
 
         public void PlayEffectNoOneShot(string _key, float _volume = 1f, Action _onEnd = null)
         {
+            PlayEffectOn(activeEffectNoOneShot, _key, _volume, _onEnd);
+        }
+
+        private void PlayEffectOn(AudioSource _source, string _key, float _volume, Action _onEnd)
+        {
             AudioClip clip = Resources.Load<AudioClip>(_key);
-            activeEffectNoOneShot.clip = clip;
-            activeEffectNoOneShot.volume = _volume;
-            activeEffectNoOneShot.Play();
+            _source.clip = clip;
+            _source.volume = _volume;
+            _source.Play();
             if (_onEnd != null) StartCoroutine(CoWaitSound(clip.length, _onEnd));
         }
 
