@@ -1,4 +1,4 @@
-// Namespaces that first-commit files import with `using` but that hold nothing the app uses.
+// using 만 하고 쓰지 않는 네임스페이스
 namespace Lorleria.Farm.zentaro { }
 namespace LorleriaText { }
 namespace LorleriaText.RoadBook { }
@@ -13,7 +13,6 @@ namespace DrawingUI.Example { }
 
 namespace Lorleria
 {
-    // `using LoopScrollRect;` (a namespace) hides the plugin's UnityEngine.UI.LoopScrollRect in files of namespace Lorleria.*;
-    // this name is found first there and is the plugin's class.
+    // Lorleria.* 에서는 using LoopScrollRect; 네임스페이스가 플러그인 클래스를 가리므로 이 이름을 먼저 찾게 함
     public class LoopScrollRect : UnityEngine.UI.LoopScrollRect { }
 }

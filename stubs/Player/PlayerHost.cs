@@ -44,7 +44,8 @@ namespace Lorleria.Player
                     case "tap": result = Tap(Unquote(rest)); break;
                     case "type": result = TypeText(rest); break;
                     case "call": result = Call(rest); break;
-                    default: return "error: unknown command '" + cmd + "' (screen, tap, type, call, wait, quit)";
+                    case "key": Engine.SetKeyDown(Enum.Parse<KeyCode>(rest, true)); result = ""; break;
+                    default: return "error: unknown command '" + cmd + "' (screen, tap, type, key, call, wait, quit)";
                 }
                 Engine.Run(0.1f);
                 return result;
@@ -150,6 +151,7 @@ namespace Lorleria.Player
             text = Unquote(text);
             var field = Find<TMP_InputField>(args[0].value, out var error);
             if (field == null) return error;
+            field.ActivateInputField(); // a tap on the field gives it the focus
             field.text = text;
             field.onEndEdit.Invoke(field.text);
             field.onSubmit.Invoke(field.text);

@@ -36,28 +36,31 @@ namespace Lorleria.Server
         }
 
         /// <summary>{isbn}.AVD (AES(base64(XML))), cover.png, pNNN.img (AES(base64(PNG))), pNNN.mp3 (silent, as long as the page text).</summary>
-        byte[] BookZip(Book b)
+        byte[] BookZip(Book b) => Zip(Add =>
+        {
+            var pages = new XElement("Pages");
+            for (int i = 0; i < b.pages.Count; i++)
+            {
+                var n = "p" + (i + 1).ToString("000");
+                pages.Add(new XElement("Page", new XElement("Idx", i + 1), new XElement("ImagePath", "/" + n + ".img"),
+                    new XElement("AudioPath", "/" + n + ".mp3"), new XElement("DataPath", "")));
+                Add(n + ".img", Encoding.UTF8.GetBytes(AesEncrypt(Convert.ToBase64String(Png(8, 6, b.isbn + n)), b.encKey)));
+                Add(n + ".mp3", Mp3(PageSeconds(b.pages[i])));
+            }
+            var xml = new XElement("StemBookXml", new XElement("Books", new XElement("Book",
+                new XElement("Info", new XElement("Title", b.title), new XElement("Publishing", b.publishing), new XElement("Author", b.author),
+                    new XElement("Grade", ""), new XElement("Cover", "/cover.png"), new XElement("TotalPages", b.pages.Count)),
+                pages)));
+            Add(b.isbn + ".AVD", Encoding.UTF8.GetBytes(AesEncrypt(Convert.ToBase64String(Encoding.UTF8.GetBytes(xml.ToString())), b.encKey)));
+            Add("cover.png", Png(6, 8, b.isbn + ".png"));
+        });
+
+        /// <summary>A zip of the entries that fill adds.</summary>
+        static byte[] Zip(Action<Action<string, byte[]>> fill)
         {
             var ms = new MemoryStream();
             using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-            {
-                void Add(string name, byte[] data) { using var s = zip.CreateEntry(name).Open(); s.Write(data, 0, data.Length); }
-                var pages = new XElement("Pages");
-                for (int i = 0; i < b.pages.Count; i++)
-                {
-                    var n = "p" + (i + 1).ToString("000");
-                    pages.Add(new XElement("Page", new XElement("Idx", i + 1), new XElement("ImagePath", "/" + n + ".img"),
-                        new XElement("AudioPath", "/" + n + ".mp3"), new XElement("DataPath", "")));
-                    Add(n + ".img", Encoding.UTF8.GetBytes(AesEncrypt(Convert.ToBase64String(Png(8, 6, b.isbn + n)), b.encKey)));
-                    Add(n + ".mp3", Mp3(PageSeconds(b.pages[i])));
-                }
-                var xml = new XElement("StemBookXml", new XElement("Books", new XElement("Book",
-                    new XElement("Info", new XElement("Title", b.title), new XElement("Publishing", b.publishing), new XElement("Author", b.author),
-                        new XElement("Grade", ""), new XElement("Cover", "/cover.png"), new XElement("TotalPages", b.pages.Count)),
-                    pages)));
-                Add(b.isbn + ".AVD", Encoding.UTF8.GetBytes(AesEncrypt(Convert.ToBase64String(Encoding.UTF8.GetBytes(xml.ToString())), b.encKey)));
-                Add("cover.png", Png(6, 8, b.isbn + ".png"));
-            }
+                fill((name, data) => { using var s = zip.CreateEntry(name).Open(); s.Write(data, 0, data.Length); });
             return ms.ToArray();
         }
 

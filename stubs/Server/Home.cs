@@ -1,5 +1,5 @@
 // Part of the server replacement (stand-in for the Lorleria backend): book/series/topic JSON computed from the state,
-// and the dashboard, book detail, like, search, collection, course and calendar endpoints.
+// and the dashboard, book detail, like, search, collection and course endpoints.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -146,20 +146,6 @@ namespace Lorleria.Server
                 return o;
             });
 
-            Map("urlMain", (req, u) =>
-            {
-                var o = Dashboard(u);
-                var m = Mission(u)["inprocess"];
-                o["calendar"] = new JObject
-                {
-                    ["mission"] = m,
-                    ["readBooks"] = BookList(Books.Where(b => StateOf(u, b).lastRead != null).OrderByDescending(b => StateOf(u, b).lastRead), u),
-                    ["weekBooks"] = BookList(WeekBooks(u), u)
-                };
-                o["interested"] = BookList(Books.Where(b => u.State.interests.Contains(b.topic)), u);
-                return o;
-            });
-
             Map("urlBookDetail", (req, u) =>
             {
                 var b = FindBook((int?)req["book"]?["idx"] ?? 0, (string)req["book"]?["isbn"]);
@@ -215,51 +201,6 @@ namespace Lorleria.Server
                                 ["totalBookCount"] = books.Count, ["useBookCount"] = used.Count, ["myBooklist"] = BookList(books, u),
                                 ["beforeCnt"] = used.Count(s => s.status == "0"), ["continueCnt"] = used.Count(s => s.status != "0" && s.Complete == 0),
                                 ["completeCnt"] = used.Count(s => s.Complete == 1), ["favoriteCnt"] = used.Count(s => s.like == 1)
-                            };
-                        }))
-                    }
-                };
-            });
-
-            Map("urlCalendar", (req, u) =>
-            {
-                var owned = Owned(u).ToList();
-                var scheduled = Courses.SelectMany(c => Weeks(c).Take(WeekNow(u, c) + 1).SelectMany(w => w)).ToList();
-                JObject Week(Course c, User x, int i, Book[] w)
-                {
-                    var start = x.TicketFor(c.idx)?.start.AddDays(7 * i);
-                    return new JObject
-                    {
-                        ["weekSeq"] = i + 1, ["sdate"] = Day(start, "yy.MM.dd"), ["edate"] = Day(start?.AddDays(6), "yy.MM.dd"),
-                        ["current"] = i == WeekNow(x, c) ? 1 : 0, ["bookList"] = BookList(w, x)
-                    };
-                }
-                return new
-                {
-                    myCalendar = new JObject
-                    {
-                        ["progress"] = new JObject
-                        {
-                            ["read"] = Progress(owned.Count(b => StateOf(u, b).readCount > 0 || StateOf(u, b).status.CompareTo("2") >= 0), owned.Count),
-                            ["diagram"] = Progress(owned.Count(b => StateOf(u, b).Complete == 1), owned.Count),
-                            ["otherBooks"] = Books.Count(b => StateOf(u, b).status != "0" && !scheduled.Contains(b))
-                        },
-                        ["mission"] = Mission(u),
-                        ["courseList"] = new JArray(Courses.Select(c =>
-                        {
-                            var t = u.TicketFor(c.idx);
-                            var weeks = Weeks(c).Select((w, i) => Week(c, u, i, w)).ToList();
-                            int now = WeekNow(u, c);
-                            return new JObject
-                            {
-                                ["idx"] = c.idx, ["name"] = c.name, ["current"] = now >= 0 ? "Y" : "N",
-                                ["startDate"] = Day(t?.start, "yy.MM.dd"), ["endDate"] = Day(t?.End, "yy.MM.dd"),
-                                ["totalBookCount"] = Books.Count(b => CourseOf(b) == c),
-                                ["ticket"] = new JObject
-                                {
-                                    ["sdate"] = Day(t?.start, "yy.MM.dd"), ["edate"] = Day(t?.End, "yy.MM.dd"), ["scheduleList"] = new JArray(weeks.Take(now + 1))
-                                },
-                                ["scheduleList"] = new JArray(weeks.Skip(now + 1))
                             };
                         }))
                     }

@@ -3,8 +3,6 @@
 // reads it, made from the data) and the parents' consent for mobile-data downloads (ask, check, cancel).
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -90,14 +88,11 @@ namespace Lorleria.Server
         {
             var json = DiagramFile(b, d);
             if (diagramZips.TryGetValue(json, out var z)) return z;
-            var ms = new MemoryStream();
-            using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+            return diagramZips[json] = Zip(Add =>
             {
-                void Add(string name, byte[] data) { using var s = zip.CreateEntry(name).Open(); s.Write(data, 0, data.Length); }
                 Add("Diagram.json", Encoding.UTF8.GetBytes(json));
                 Add("bg.png", Png(16, 10, b.isbn + "diagram"));
-            }
-            return diagramZips[json] = ms.ToArray();
+            });
         }
 
         JObject DiagramJson(Book b, User u, bool mine)

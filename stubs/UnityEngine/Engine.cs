@@ -109,7 +109,7 @@ namespace UnityEngine
 
         public static void LoadStartScene()
         {
-            foreach (var t in roots.ToArray()) if (!t.go.keep) DestroyNow(t.go);
+            foreach (var t in roots.ToArray()) DestroyNow(t.go);
             StartScene?.Invoke();
         }
         internal static void RequestLoadScene() => loadScene = true;
@@ -128,11 +128,6 @@ namespace UnityEngine
         // plugins clear their own pending work (tweens, delayed calls, waits) here
         public static event Action OnReset;
 
-        // Sends OnApplicationPause(paused) to every active script, as Unity does when the app goes to the background.
-        public static void ApplicationPause(bool paused)
-        {
-            foreach (var mb in behaviours.ToArray()) if (!mb.destroyed && mb.isActiveAndEnabled) Send(mb, "OnApplicationPause", paused);
-        }
         internal static void ApplicationQuit()
         {
             QuitRequested = true;
@@ -263,6 +258,8 @@ namespace UnityEngine
             {
                 var ft = f.FieldType;
                 var v = f.GetValue(mb);
+                // key "Script.field", or "object.field" (the object a parent's field of that name holds) where one script type serves two slots
+                bool listed = FillCounts.TryGetValue(g.name + "." + f.Name, out int n) || FillCounts.TryGetValue(mb.GetType().Name + "." + f.Name, out n);
                 if (IsRef(ft))
                 {
                     if (v is Object o && o != null) continue;
@@ -271,18 +268,16 @@ namespace UnityEngine
                     { f.SetValue(mb, g.comps.Find(ft.IsInstanceOfType)); continue; }
                     if (!IsEngineType(ft) && OnChain(g, ft)) continue;
                     // "Script.field" = 0 in the scene table: a link the code sets at run time, left empty in the scene
-                    if (FillCounts.TryGetValue(mb.GetType().Name + "." + f.Name, out int none) && none == 0) continue;
+                    if (listed && n == 0) continue;
                     var at = Boxed.Contains(mb.GetType().Name + "." + f.Name) ? (GameObject)Blank(g, f.Name + "Box", typeof(GameObject)) : g;
                     var b = Blank(at, f.Name, ft);
                     f.SetValue(mb, b);
                     // "Script.field" = n > 0: a container that holds n objects (blank children, as a prefab's)
-                    if (none > 0) TransformOf(b).GetChild(none - 1);
+                    if (n > 0) TransformOf(b).GetChild(n - 1);
                     if (FillHidden.Contains(mb.GetType().Name + "." + f.Name)) TransformOf(b).gameObject.SetActive(false);
                 }
                 else if (ElementType(ft) is Type et)
                 {
-                    // key "Script.field", or "object.field" (the object a parent's field of that name holds) where one script type serves two slots
-                    if (!FillCounts.TryGetValue(g.name + "." + f.Name, out int n)) FillCounts.TryGetValue(mb.GetType().Name + "." + f.Name, out n);
                     if (!IsRef(et) && !typeof(Object).IsAssignableFrom(et)) n = 0;
                     if (v is IList l && (l.Count > 0 || n == 0)) continue;
                     IList r = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
@@ -475,12 +470,6 @@ namespace UnityEngine
             }
             c.destroyed = true;
             if (c is not Transform) c.go.comps.Remove(c);
-        }
-
-        internal static void KeepOnLoad(Object o)
-        {
-            var g = o as GameObject ?? (o as Component)?.go;
-            if (g is not null) g.transform.root.go.keep = true;
         }
 
         // ---- coroutines ----

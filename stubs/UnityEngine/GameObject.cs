@@ -7,7 +7,7 @@ namespace UnityEngine
     public partial class GameObject : Object
     {
         internal readonly List<Component> comps = new List<Component>();
-        internal bool selfActive = true, live, asset, keep;
+        internal bool selfActive = true, live, asset;
         internal bool blank;      // made by the stand-in (scene fill-in, Resources): GetComponent<T> adds what it lacks
         internal int fillDepth;   // how many fill-in steps made this object (0 = made by code)
 

@@ -12,6 +12,10 @@ namespace UnityEngine
             // BookQuizDiagramScript's series-complete and like-book popups: Labels[0..1], Buttons[0..1]
             FillCounts["UIPopupContainer.Labels"] = 2;
             FillCounts["UIPopupContainer.Buttons"] = 2;
+            // SelectTopics: a topic item in its content, the item prefab holds one; Search's topic prefab too
+            FillCounts["frameTopics.tfContent"] = 1;
+            FillCounts["frameTopics.prefabTopicItem"] = 1;
+            FillCounts["FrameTopics.prefabTopicItem"] = 1;
             // Main (MainScriptNewVersion): week books indexed without a bound check; explore-more cards
             FillCounts["FrameWeekMore.books"] = 5;
             FillCounts["FrameExploreMore.books"] = 4;

@@ -2,6 +2,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -9,7 +10,7 @@ namespace TMPro
     public enum TextAlignmentOptions
     {
         TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, MidlineLeft = 8193, Midline = 8194, MidlineRight = 8196,
+        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, Midline = 8194, MidlineRight = 8196,
     }
 
     public partial class TMP_FontAsset : UnityEngine.Object { }
@@ -74,8 +75,9 @@ namespace TMPro
             get => _text;
             set { var v = value ?? ""; if (v == _text) return; _text = v; onValueChanged.Invoke(v); }
         }
-        public bool isFocused { get; private set; }
-        public void ActivateInputField() { isFocused = true; Select(); }
+        // one field has the focus at a time: the one selected last
+        public bool isFocused => EventSystem.current.selected == gameObject;
+        public void ActivateInputField() => Select();
     }
 
     public static partial class TMPro_ExtensionMethods

@@ -61,7 +61,6 @@ namespace UnityEngine.EventSystems
             set => current_ = value;
         }
         internal GameObject selected;
-        public GameObject currentSelectedGameObject => selected;
         // Nothing is drawn, so a screen point hits nothing.
         public void RaycastAll(PointerEventData eventDataPointer, List<RaycastResult> raycastResults) => raycastResults.Clear();
     }
@@ -81,8 +80,8 @@ namespace UnityEngine.UI
 
     public partial class Image : MaskableGraphic
     {
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial360 = 4 }
+        public enum Type { Simple, Filled = 3 }
         float _fillAmount = 1f;
         Sprite _override;
         public Sprite sprite { get; set; }
@@ -208,7 +207,7 @@ namespace UnityEngine.UI
 
     public partial class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public enum Constraint { FixedColumnCount = 1, FixedRowCount }
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
         public Vector2 spacing { get; set; }
         public Constraint constraint { get; set; }

@@ -83,6 +83,17 @@ namespace Lorleria.Tests
                 && File.Exists(Constants.ResourcePath + book.isbn + "/" + book.isbn + ".AVD")), "download failed:\n" + Screen());
         }
 
+        // What the app prints to standard output while a runs (Debug.Log, Application.OpenURL).
+        protected static string Printed(Action a)
+        {
+            var printed = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetOut(printed);
+            try { a(); }
+            finally { Console.SetOut(stdout); }
+            return printed.ToString();
+        }
+
         protected static string FindData()
         {
             var here = Path.Combine(AppContext.BaseDirectory, "data");

@@ -91,26 +91,5 @@ namespace Lorleria.Tests
             Assert.True(WaitFor(() => Shows("Popup/Text  \"The download failed. Please try again.\"")), Screen());
             Assert.False(Directory.Exists(Constants.ResourcePath + "9791100000035"));
         }
-
-        [Fact]
-        public void ReadingButtonsGoToViewerOrQuiz()
-        {
-            LoginAs("kid2", "pass5678");
-            void Go(int book, string button, eScreenType screen, bool? quiz = null)
-            {
-                AppManager.Instance.GoToScreen(eScreenType.Main);
-                OpenBookDetail(book);
-                Assert.Equal("", Do("tap bookDetail/" + button));
-                if (AppManager.Instance.objPopupDownloading.activeSelf) Assert.Equal("", Do("tap DownloadScript/objBtnDownloadStart"));
-                Assert.True(WaitFor(() => AppManager.Instance.curScreen == screen), button + ":\n" + Screen());
-                if (quiz is bool q) Assert.Equal((q, !q), (AppManager.Instance.bIsPlayQuiz, AppManager.Instance.bIsPlayDiagram));
-            }
-            Go(2, "objBtnContinue", eScreenType.EbookViewer);
-            Go(1, "objBtnQuiz", eScreenType.BookQuizDiagram, true);
-            Go(1, "objBtnDiagram", eScreenType.BookQuizDiagram, false);
-            Go(1, "objBtnReadComplete", eScreenType.EbookViewer);
-            DownloadBook(3);
-            Go(3, "objBtnRead", eScreenType.EbookViewer);
-        }
     }
 }

@@ -143,12 +143,7 @@ namespace Lorleria.Tests
             var s = Screen();
             Assert.Contains("SettingScript/textVersion  \"Version 1.0.0\"", s);
             Assert.DoesNotContain("objLteOnOff", s); // desktop: no mobile-data switch
-            var printed = new StringWriter();
-            var stdout = Console.Out;
-            Console.SetOut(printed);
-            try { Assert.Equal("", Do("call SettingScript.ClickManual")); }
-            finally { Console.SetOut(stdout); }
-            Assert.Contains("OpenURL: https://lorleria.example/manual.pdf", printed.ToString());
+            Assert.Contains("OpenURL: https://lorleria.example/manual.pdf", Printed(() => Assert.Equal("", Do("call SettingScript.ClickManual"))));
             Assert.Equal(eScreenType.Webview, AppManager.Instance.curScreen);
             Assert.Equal("", Do("call DrawerScript.ClickSetting"));
             Assert.Equal("", Do("call SettingScript.ClickQuit"));

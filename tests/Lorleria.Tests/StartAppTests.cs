@@ -78,6 +78,28 @@ namespace Lorleria.Tests
         }
 
         [Fact]
+        public void TabMovesBetweenTheFieldsReturnClosesThePopupOrLogsIn()
+        {
+            Assert.True(On(eScreenType.Login), Screen());
+            var login = App.GetComponentInChildren<LogInScript>(true);
+            Do("type inputFieldID kid1");
+            Do("key Tab");
+            Assert.True(login.inputFieldPW.isFocused && !login.inputFieldID.isFocused);
+            Do("key Tab");
+            Assert.True(login.inputFieldID.isFocused && !login.inputFieldPW.isFocused);
+            Do("key Return"); // no password: nothing happens
+            Assert.False(PopupManager.Instance.CheckShowPopup());
+            Do("type inputFieldPW wrong");
+            Do("key Return");
+            Assert.Equal("The password is incorrect.", Popup());
+            Do("key Return");
+            Assert.False(PopupManager.Instance.CheckShowPopup());
+            Do("type inputFieldPW pass1234");
+            Do("key Return");
+            Assert.True(On(eScreenType.SelectTopics), Screen());
+        }
+
+        [Fact]
         public void AutoLoginWithTheSavedKeyUnlessTurnedOff()
         {
             LoginAs("kid2", "pass5678");
@@ -100,17 +122,12 @@ namespace Lorleria.Tests
         public void FindIdFindPasswordAndSignUpOpenTheirUrls()
         {
             Assert.True(On(eScreenType.Login), Screen());
-            var printed = new StringWriter();
-            var stdout = Console.Out;
-            Console.SetOut(printed);
-            try
+            var text = Printed(() =>
             {
                 Do("call LogInScript.ClickFindUserId");
                 Do("call LogInScript.ClickFindPwd");
                 Do("call LogInScript.ClickSignUp");
-            }
-            finally { Console.SetOut(stdout); }
-            var text = printed.ToString();
+            });
             Assert.Contains("OpenURL: " + Server.App.findIdUrl, text);
             Assert.Contains("OpenURL: " + Server.App.findPwUrl, text);
             Assert.Contains("OpenURL: " + Server.App.signupUrl, text);

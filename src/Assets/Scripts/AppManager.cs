@@ -86,14 +86,10 @@ namespace Lorleria
             Transform uiRoot = NewChild("UIRoot", transform).transform;
             AddView<LoadingScript>(uiRoot, eScreenType.Loading);
             AddView<LogInScript>(uiRoot, eScreenType.Login);
-            // 장면: tfContent 아래 주제 칸(TopicItem) 하나, prefabTopicItem 은 칸 하나를 담은 묶음 (모자란 칸은 SelectTopicScript 가 만든다)
-            Main.FrameOtherBooks frameTopics = AddView<SelectTopicScript>(uiRoot, eScreenType.SelectTopics).GetComponentInChildren<Main.FrameOtherBooks>(true);
-            frameTopics.tfContent.GetChild(0).GetComponent<Main.TopicItem>();
-            frameTopics.prefabTopicItem.transform.GetChild(0);
+            AddView<SelectTopicScript>(uiRoot, eScreenType.SelectTopics);
             AddView<MainScriptNewVersion>(uiRoot, eScreenType.Main).type = eScreenType.Main;
-            // 장면: 검색 화면의 prefabTopicItem 도 주제 칸(TopicItem) 하나를 담은 묶음, 과정 콤보는 All / Pogo / Bullfrog 세 칸
+            // 장면: 과정 콤보는 All / Pogo / Bullfrog 세 칸
             SearchScript search = AddView<SearchScript>(uiRoot, eScreenType.BookSearch);
-            search.GetComponentInChildren<Common.FrameTopics>(true).prefabTopicItem.transform.GetChild(0);
             Common.ComboBox comboCourse = search.GetComponentInChildren<Common.ComboBox>(true);
             for (int i = 0; i < 3; i++) comboCourse.items.Add(comboCourse.itemContainer.transform.GetChild(i).gameObject);
             // 장면: 코스 화면의 objMyDiagram / objMyVoca 창 아래 DiagramScript / VocabularyScript, 단어장 책 목록은 스크롤 안에

@@ -8,18 +8,15 @@ namespace Lorleria
 {
     public static class Extention
     {
-        // "#RRGGBB" or "#RRGGBBAA"
         public static Color hexToColor(this string hex)
         {
             hex = hex.TrimStart('#');
             float r = Convert.ToInt32(hex.Substring(0, 2), 16) / 255f;
             float g = Convert.ToInt32(hex.Substring(2, 2), 16) / 255f;
             float b = Convert.ToInt32(hex.Substring(4, 2), 16) / 255f;
-            float a = hex.Length >= 8 ? Convert.ToInt32(hex.Substring(6, 2), 16) / 255f : 1f;
-            return new Color(r, g, b, a);
+            return new Color(r, g, b);
         }
 
-        // Fisher-Yates
         public static void Shuffle<T>(this List<T> list)
         {
             for (int i = list.Count - 1; i > 0; i--)
@@ -72,7 +69,6 @@ namespace Lorleria
                 Application.OpenURL(AppManager.Instance.matchUrl);
         }
 
-        // keyword 부분을 TMP color tag 로 감싸기
         public static string ReplaceHighlightString(this string source, string keyword, StringComparison comparison)
         {
             if (string.IsNullOrEmpty(keyword)) return source;

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Diagram
 {
-    // Diagram.json: the authoring tool's layout of one diagram
+    // Diagram.json (저작툴 레이아웃)
     [Serializable]
     public class DiagramClientData
     {
@@ -16,7 +16,6 @@ namespace Diagram
         [NonSerialized] public DiagramSentenceBoxGrps sentenceBoxGrps;
     }
 
-    // one node of the layout tree: what the object is (flags), its content and its RectTransform
     [Serializable]
     public class DiagramObjectData
     {
@@ -45,7 +44,6 @@ namespace Diagram
 
         [NonSerialized] public Transform thisTf;
 
-        // lays _rectTf out as this node was authored and makes it this node's object
         public void GetData(RectTransform _rectTf)
         {
             thisTf = _rectTf;

@@ -1,8 +1,6 @@
 namespace EnumTypes
 {
-    // Order fixed by the code: BookQuizDiagramScript's note "0 : en, 1 : ko, 2 : enko" and DiagramScript's label
-    // `(int)languageMode == 0 ? "EN"`; the setting popup's button index is cast to this. Both is the name DiagramScript
-    // gives the "en_kr" locale that BookQuizDiagramScript calls EnKr: one mode, two names.
+    // 0 : en, 1 : ko, 2 : enko (설정 팝업 버튼 순서와 같음)
     public enum DiagramLanguageMode
     {
         En = 0,
@@ -11,8 +9,7 @@ namespace EnumTypes
         Both = EnKr,
     }
 
-    // Order fixed by the defaults: PlayerPrefs.GetInt(key, 0) in DiagramScript/DiagramMatchObject and
-    // GetInt(key, (int)Auto) in BookQuizDiagramScript, both meaning "play" = "Y" (Auto).
+    // PlayerPrefs 기본값 0 = Auto (play "Y")
     public enum DiagramAudioPlayMode
     {
         Auto = 0,

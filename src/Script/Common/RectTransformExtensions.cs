@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// the nine anchor points of a rect, row by row from the top left
 public enum AnchorPresets
 {
     TopLeft, TopCenter, TopRight,

@@ -1,5 +1,5 @@
 // Stand-in for plugin namespaces that the app only names in `using` lines (not the original code): each needs one
-// public type to exist. Namespace LoopScrollRect hides the class in app files; src/Namespaces.cs has the fix (standins.md 4.1).
+// public type to exist. Namespace LoopScrollRect hides the class in app files; src/Namespaces.cs has the fix.
 namespace BestHTTP.SocketIO { public static class NamespaceMarker { } }
 namespace BestHTTP.SignalRCore.Messages { public static class NamespaceMarker { } }
 namespace BestHTTP.SecureProtocol.Org.BouncyCastle.Asn1.X509 { public static class NamespaceMarker { } }

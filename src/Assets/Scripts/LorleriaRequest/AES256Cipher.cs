@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
-// AES-256-CBC, PKCS7. key : UTF8 32 bytes (0 padded / cut), IV : key 앞 16 bytes. 결과는 base64 문자열
+// 서버 콘텐츠(.AVD, .img) 암호화 방식과 같아야 함
 public static class AES256Cipher
 {
     public static string AES_encrypt(string plain, string key)
@@ -14,7 +14,6 @@ public static class AES256Cipher
         }
     }
 
-    // 복호화 실패 시 빈 문자열
     public static string AES_decrypt(string data, string key)
     {
         try

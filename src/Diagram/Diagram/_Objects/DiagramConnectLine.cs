@@ -2,8 +2,7 @@ using UnityEngine;
 
 namespace Diagram
 {
-    // A straight line from a fixed end to the side of the nearest text box beside it; RefleshData makes it reach that side
-    // again after the box has changed its size or place. Positions are in the parent's space (anchoredPosition, sizeDelta, pivot).
+    // 가장 가까운 텍스트 박스까지 잇는 선, 박스 크기/위치가 바뀌면 RefleshData 로 다시 맞춤
     public class DiagramConnectLine : MonoBehaviour
     {
         public bool bIsLoadingComplete;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Diagram
 {
-    // A row of text boxes (its children) kept side by side, centred on the group, with the gap they were authored with.
+    // 텍스트 박스 가로 정렬 (원래 간격 유지, 가운데 맞춤)
     public class DiagramLayoutTextBoxGrp : MonoBehaviour
     {
         public List<DiagramTextBox> textBoxes = new List<DiagramTextBox>();

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace Lorleria
 {
-    // shows a number of seconds as h:mm:ss (m:ss under an hour)
     public class DisplayTime : MonoBehaviour
     {
         public TextMeshProUGUI textTime;

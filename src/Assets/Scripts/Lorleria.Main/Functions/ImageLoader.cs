@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 
-// url 이미지를 받아 자신의 Image 에 표시
 [RequireComponent(typeof(Image))]
 public class ImageLoader : MonoBehaviour
 {

@@ -30,7 +30,7 @@ namespace Lorleria.Http
         [NonSerialized] public bool bIsTopicType;
         [NonSerialized] public Action<DiagramDao> onChangeItem;
 
-        // studyDate as the server sends it ("yyyy-MM-dd HH:mm:ss" or ISO); MinValue when absent
+        // 서버 studyDate : "yyyy-MM-dd HH:mm:ss" 또는 ISO, 없으면 MinValue
         public DateTime dtStudyDate
         {
             get

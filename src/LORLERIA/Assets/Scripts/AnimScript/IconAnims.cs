@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Lorleria
 {
-    // the animated icon prefabs of the topics, found by topic name
+    // 주제 아이콘 애니메이션 프리팹 (이름 = 주제명)
     public class IconAnims : MonoBehaviour
     {
         public List<GameObject> anims = new List<GameObject>();

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 namespace Lorleria.Main
 {
-    // page dots under a paged scroll view: one dot per page, the current one highlighted
+    // 페이지 스크롤 아래 페이지 표시 점
     public class UINumberofStepsViewer : MonoBehaviour
     {
         public List<GameObject> point = new List<GameObject>();

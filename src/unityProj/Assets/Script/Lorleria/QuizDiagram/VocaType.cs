@@ -1,6 +1,6 @@
 namespace Lorleria.QuizDiagram
 {
-    // BookQuizDiagramScript casts the quiz category to it: B, C, D -> 0, E -> 1, F -> 2, other -> 3 (VocaStepInfo's 4th sprite set)
+    // 퀴즈 유형 B, C, D : Picture, E : Typing, F : Listening, 그 외 : Speaking
     public enum VocaType
     {
         Picture,
@@ -9,7 +9,7 @@ namespace Lorleria.QuizDiagram
         Speaking,
     }
 
-    // index of VocaStepInfo's sprites; BookQuizDiagramScript: 0 a step still to come, 1 the current step, 2 a step done
+    // VocaStepInfo 스프라이트 인덱스
     public enum VocaProgress
     {
         Ready,
