@@ -46,6 +46,7 @@ namespace Lorleria.Course
         this.textBookName.text = _data.title;
         this.objComplete.SetActive(_data.complete == 1);
         this.objLock.SetActive(_data.use != 1);
+        this.objContinue.SetActive(false);
         this.frameBookInfo.GetComponent<CanvasGroup>().alpha = _data.use == 1 ? 1f : 1f;
         this.objBtnLike.SetActive(_data.complete == 1);
         this.textFirstReadDate.gameObject.SetActive(!string.IsNullOrEmpty(_data.firstReadDate));

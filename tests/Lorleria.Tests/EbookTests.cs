@@ -143,6 +143,14 @@ namespace Lorleria.Tests
         }
 
         [Fact]
+        public void AWordSavedBeforeShowsSavedOnItsPage()
+        {
+            Open(1);
+            var flower = V.listPageData.First(p => p.pageIndex == 1).wordBoxDatas[6];
+            Assert.Equal(("flower", 1, 1f), (flower.word, flower.wordIdx, flower.imgBox.fillAmount));
+        }
+
+        [Fact]
         public void FinishBookGoesToQuizGuideBeforeAllPagesRead()
         {
             Open(3);

@@ -178,6 +178,12 @@ namespace Lorleria.Tests
             Assert.Equal("", Do("tap " + Card(s, "Rain and Sun") + "/objBtnDownload"));
             Assert.True(App.objPopupDownloading.activeSelf);
             Assert.Equal(Server.Url("files/book/9791100000035.zip"), App.downloadUrlBookData);
+
+            // Bullfrog (no ticket): a reused card shows its lock, not the continue mark of the book it showed before
+            Do("call DownloadScript.ClickDownloadCancel");
+            Assert.Equal("", Do("tap frameTabBtn/tabBtns_1"));
+            s = Screen();
+            Assert.True(Marked(s, "Tall Trees", "objLock") && !Marked(s, "Tall Trees", "objContinue"), s);
         }
     }
 }
