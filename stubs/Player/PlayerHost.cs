@@ -154,7 +154,6 @@ namespace Lorleria.Player
             field.ActivateInputField(); // a tap on the field gives it the focus
             field.text = text;
             field.onEndEdit.Invoke(field.text);
-            field.onSubmit.Invoke(field.text);
             return "";
         }
 

@@ -69,7 +69,6 @@ namespace TMPro
         string _text = "";
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
         public string text
         {
             get => _text;
@@ -78,6 +77,14 @@ namespace TMPro
         // one field has the focus at a time: the one selected last
         public bool isFocused => EventSystem.current.selected == gameObject;
         public void ActivateInputField() => Select();
+
+        // Return (or Enter) ends the edit of the focused field, as a single-line field does
+        void Update()
+        {
+            if (!isFocused || !(Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))) return;
+            EventSystem.current.selected = null;
+            onEndEdit.Invoke(text);
+        }
     }
 
     public static partial class TMPro_ExtensionMethods

@@ -184,6 +184,55 @@ namespace Lorleria.Tests
             Assert.True(WaitFor(() => teacher.State.lte == "N" && Shows("uiToggleLte  [toggle off]")), Screen());
         }
 
+        [Fact]
+        public void MyDiagramListPickAndEditRecentTopicScheduleSaved() // the teacher has finished 5 Bullfrog diagrams
+        {
+            const string list = Dia + "popupDiagramShowList/frameDiagramList/", edit = "frameDiagramListEdit/";
+            string Toast() => AppManager.Instance.transform.Find("Toast").GetComponent<TMPro.TMP_Text>().text;
+            OpenCourse("teacher", "teach1234");
+            Assert.Equal("", Do("tap frameTabBtn/tabBtns_1"));
+            OpenMyDiagram("[Plants] Fruit and Nuts");
+            Assert.Equal("", Do("tap comboBoxTitle/objSelectedItem"));
+            Assert.True(WaitFor(() => T(list + "textTotalCount") == "5"), Screen());
+            Assert.Equal(("5", 0f), (T(list + "textCurrentCount"), Time.timeScale));
+            Assert.Equal("", Do("tap \"scrollRectDiagramShowList/itemContainer/prefabItem(Clone)#3\""));
+            Assert.True(WaitFor(() => T(Dia + "textTitle") == "[Weather] Wind Power"), Screen());
+            Assert.Equal(("3", false, 1f), (T(Dia + "textCurrentNum"), On(Dia + "popupDiagramShowList"), Time.timeScale));
+
+            Assert.Equal("", Do("tap comboBoxTitle/objSelectedItem"));
+            Assert.Equal("", Do("tap objEditBtn"));
+            Assert.Equal("", Do("tap btnSelect01")); // the latest 15
+            Assert.Equal("Selected 5", Toast());
+            Assert.Equal("", Do("tap \"pnlRecent/scrollRectCtrl/itemContainer/prefabItem(Clone)#2\""));
+            Assert.Equal("Selected 4", Toast());
+            Assert.Equal("", Do("tap objSaveBtn"));
+            Assert.Equal("Please select at least 5 diagrams.", Toast());
+            Assert.Equal("", Do("tap pnlRecent/btnAll")); // all selected: its "on" child shows
+            Assert.True(On(Dia + "popupDiagramShowList/" + edit + "pnlRecent/btnAll/child_1"));
+
+            Assert.Equal("", Do("tap " + edit + "comboBox/objSelectedItem"));
+            Assert.Equal("", Do("tap comboBox/items_2"));
+            Assert.Contains("objSelectedItem/child_0  \"Schedule\"", Screen());
+            Assert.Equal("", Do("tap \"pnlSchedule/scrollRectCtrl/itemContainer/prefabItem(Clone)\""));
+            Assert.Equal("Selected 1", Toast());
+
+            Assert.Equal("", Do("tap " + edit + "comboBox/objSelectedItem"));
+            Assert.Equal("", Do("tap comboBox/items_1"));
+            var s = Screen();
+            Assert.Contains("objSelectedItem/child_0  \"Topic A-Z\"", s);
+            foreach (var t in new[] { "alphabetButtons_0/child_0  \"A\"", "alphabetButtons_1/child_0  \"P\"", "alphabetButtons_2/child_0  \"W\"" }) Assert.Contains(t, s);
+            foreach (var (item, n) in new[] { ("", 1), ("#3", 4), ("#7", 5) }) // all of Animals, Plants, Weather
+            {
+                Assert.Equal("", Do($"tap \"pnlTopic/scrollRectCtrl/itemContainer/prefabItem(Clone){item}/objTopicName\""));
+                Assert.Equal("Selected " + n, Toast());
+            }
+            Assert.Equal("", Do("tap objSaveBtn"));
+            Assert.Equal(("5", "Frog Life"), (T(list + "textCurrentCount"), T(list + "scrollRectDiagramShowList/itemContainer/prefabItem(Clone)/textBookTitle")));
+            Assert.Equal("", Do("tap popupDiagramShowList/btnClose"));
+            Assert.Equal("", Do("tap btnCloseMyDiagram")); // the edited list (by topic) stays
+            OpenMyDiagram("[Animals] Frog Life");
+        }
+
         // A copy of the server data where kid2 also finished n more Pogo books (match diagrams like book 3's), each a day older.
         internal static string ManyDiagramsData(int n)
         {
@@ -213,7 +262,7 @@ namespace Lorleria.Tests
         }
     }
 
-    // The edit needs 5+ finished diagrams in a course (too many: 36+); the starting data's courses hold 3 books.
+    // More than 35 finished diagrams in a course: My Diagram shows the latest 25, and saving them all is refused.
     public class MyDiagramListTests : MyStudyFixture
     {
         public MyDiagramListTests() : base(MyStudySettingTests.ManyDiagramsData(36)) { }
@@ -225,56 +274,18 @@ namespace Lorleria.Tests
         }
 
         [Fact]
-        public void PickFromTheListAndEditItRecentTopicScheduleSaved()
+        public void ShowsTheLatest25AndRefusesSavingMoreThan35()
         {
-            const string list = Dia + "popupDiagramShowList/frameDiagramList/", edit = "frameDiagramListEdit/";
             OpenCourse("kid2", "pass5678");
             OpenMyDiagram("[Animals] The Busy Bee");
-            Assert.Equal("25", T(Dia + "textTotalNum")); // the latest 25 by study date
+            Assert.Equal("25", T(Dia + "textTotalNum"));
             Assert.Equal("", Do("tap comboBoxTitle/objSelectedItem"));
-            Assert.True(WaitFor(() => T(list + "textTotalCount") == "37"), Screen());
-            Assert.Equal(("25", 0f), (T(list + "textCurrentCount"), Time.timeScale));
-            Assert.Equal("", Do("tap \"scrollRectDiagramShowList/itemContainer/prefabItem(Clone)#3\""));
-            Assert.True(WaitFor(() => T(Dia + "textTitle") == "[Weather] Book 02"), Screen());
-            Assert.Equal(("3", false, 1f), (T(Dia + "textCurrentNum"), On(Dia + "popupDiagramShowList"), Time.timeScale));
-
-            Assert.Equal("", Do("tap comboBoxTitle/objSelectedItem"));
+            Assert.True(WaitFor(() => T(Dia + "popupDiagramShowList/frameDiagramList/textTotalCount") == "37"), Screen());
             Assert.Equal("", Do("tap objEditBtn"));
-            string Toast() => AppManager.Instance.transform.Find("Toast").GetComponent<TMPro.TMP_Text>().text;
-            Assert.Equal("", Do("tap btnSelect01")); // the latest 15
-            Assert.Equal("Selected 15", Toast());
             Assert.Equal("", Do("tap pnlRecent/btnAll"));
             Assert.Equal("", Do("tap objSaveBtn"));
-            Assert.Equal("You can select up to 35 diagrams.", Toast());
-            Assert.Equal("", Do("tap pnlRecent/btnAll"));
-            Assert.Equal("", Do("tap \"pnlRecent/scrollRectCtrl/itemContainer/prefabItem(Clone)#2\""));
-            Assert.Equal("", Do("tap objSaveBtn"));
-            Assert.Equal("Please select at least 5 diagrams.", Toast());
-
-            Assert.Equal("", Do("tap " + edit + "comboBox/objSelectedItem"));
-            Assert.Equal("", Do("tap comboBox/items_1"));
-            var s = Screen();
-            Assert.Contains("objSelectedItem/child_0  \"Topic A-Z\"", s);
-            foreach (var t in new[] { "alphabetButtons_0/child_0  \"A\"", "alphabetButtons_1/child_0  \"P\"", "alphabetButtons_2/child_0  \"W\"" }) Assert.Contains(t, s);
-            Assert.Equal("", Do("tap \"pnlTopic/scrollRectCtrl/itemContainer/prefabItem(Clone)/objTopicName\"")); // all of Animals
-            Assert.Equal("Selected 13", Toast());
-
-            Assert.Equal("", Do("tap " + edit + "comboBox/objSelectedItem"));
-            Assert.Equal("", Do("tap comboBox/items_2"));
-            Assert.Contains("objSelectedItem/child_0  \"Schedule\"", Screen());
-            Assert.Equal("", Do("tap \"pnlSchedule/scrollRectCtrl/itemContainer/prefabItem(Clone)\""));
-            Assert.Equal("Selected 1", Toast());
-
-            Assert.Equal("", Do("tap " + edit + "comboBox/objSelectedItem"));
-            Assert.Equal("", Do("tap comboBox/items_0"));
-            Assert.Equal("", Do("tap btnSelect01"));
-            Assert.Equal("", Do("tap objSaveBtn"));
-            Assert.Equal(("15", "37"), (T(list + "textCurrentCount"), T(list + "textTotalCount")));
-            Assert.Equal("", Do("tap popupDiagramShowList/btnClose"));
-            Assert.Equal("15", T(Dia + "textTotalNum"));
-            Assert.Equal("", Do("tap btnCloseMyDiagram")); // the edited list stays
-            OpenMyDiagram("[Animals] The Busy Bee");
-            Assert.Equal("15", T(Dia + "textTotalNum"));
+            Assert.Equal("You can select up to 35 diagrams.", AppManager.Instance.transform.Find("Toast").GetComponent<TMPro.TMP_Text>().text);
+            Assert.True(On(Dia + "popupDiagramShowList/frameDiagramListEdit"));
         }
     }
 }

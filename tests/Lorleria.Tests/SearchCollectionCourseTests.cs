@@ -33,7 +33,7 @@ namespace Lorleria.Tests
         public void BrowseAllBooksWithTopicCountsAndMarks()
         {
             var s = Open("ClickSearch 0", eScreenType.BookSearch, "All Topics");
-            Assert.Equal("6", Chip(s, "All Topics"));
+            Assert.Equal("8", Chip(s, "All Topics"));
             Assert.Equal("2", Chip(s, "Animals"));
             Assert.Contains("textSeriesName  \"Tiny Explorers\"", s);
             Assert.Contains("textSeriesName  \"Wonder Lab\"", s);
@@ -49,7 +49,11 @@ namespace Lorleria.Tests
             Open("ClickSearch 0", eScreenType.BookSearch, "All Topics");
             Do("type _frameInputField/inputField b");
             var s = Screen();
+            Assert.Equal("8", Chip(s, "All Topics"));
+            Do("key Return"); // Return at the end of the edit searches one letter too
+            s = Screen();
             Assert.Equal("6", Chip(s, "All Topics"));
+            Assert.Contains("textBookName  \"The <color=#FF7A00>B</color>usy <color=#FF7A00>B</color>ee\"", s);
             Do("type _frameInputField/inputField see");
             s = Screen();
             Assert.Equal("1", Chip(s, "All Topics"));
@@ -79,12 +83,12 @@ namespace Lorleria.Tests
             Assert.Equal("", Do("tap _comboBoxCourse/itemContainer/child_2"));
             var s = Screen();
             Assert.Contains("objSelectedItem/child_0  \"Bullfrog\"", s);
-            Assert.Equal("3", Chip(s, "All Topics"));
+            Assert.Equal("5", Chip(s, "All Topics"));
             Assert.Contains("Wonder Lab", s);
             Assert.DoesNotContain("Tiny Explorers", s);
             Do("tap _comboBoxCourse/objSelectedItem");
             Do("tap _comboBoxCourse/itemContainer/child_0");
-            Assert.Equal("6", Chip(Screen(), "All Topics"));
+            Assert.Equal("8", Chip(Screen(), "All Topics"));
             // "seeds" is a Plants book: under Weather nothing is found, under Plants its series is
             Assert.Equal("", Do("tap prefabTopicItem(Clone)#4/child_0"));
             Do("type _frameInputField/inputField seeds");
