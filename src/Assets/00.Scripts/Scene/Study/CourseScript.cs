@@ -469,6 +469,7 @@ public class CourseScript : MonoBehaviour
   },
   (req, res) =>
   {
+      AppManager.Instance.EnableSpinnerUI(false);
   }
 );
     }
