@@ -38,6 +38,9 @@ namespace Lorleria.Tests
             Restart();
             Assert.True(On(eScreenType.Login), Screen());
             Assert.Contains(App.bookList, b => b.title == "Cached Bee");
+            Server.Stop();                                    // no answer to the version check: Login, not a stop on Loading
+            Restart();
+            Assert.True(On(eScreenType.Login), Screen());
         }
 
         [Fact]

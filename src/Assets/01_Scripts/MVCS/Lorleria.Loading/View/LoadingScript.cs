@@ -85,12 +85,22 @@ namespace Lorleria
             Debug.Log("<color=green>AppVersionCheck :</color> appCheckDao "+ appCheckRequestDao.appVersion + "  " + appCheckRequestDao.appId + " "+ appCheckRequestDao.developYn + " "+ appCheckRequestDao.osType + " url " + url);
             var request = new BestHTTP.HTTPRequest(new System.Uri(url), BestHTTP.HTTPMethods.Post, (appCheckDao, res) =>
             {
+                if (res == null)
+                {
+                    AppManager.Instance.bIsLoadingComplete = true;
+                    return;
+                }
                 Debug.Log("<color=green>response :</color> - " + url + "\n" + res.StatusCode + "\n" + res.DataAsText);
 
                 var _response = res.DataAsText;
 
                 int _headBodyStartIndex = _response.IndexOf("<body>", 0, System.StringComparison.Ordinal);
                 int _headBodyEndIndex = _response.IndexOf("</body>", 0, System.StringComparison.Ordinal);
+                if (_headBodyStartIndex < 0 || _headBodyEndIndex < 0)
+                {
+                    AppManager.Instance.bIsLoadingComplete = true;
+                    return;
+                }
                 
                 string encodeString = _response.Substring(_headBodyStartIndex + 8, _headBodyEndIndex - (_headBodyStartIndex + 8) - 1);
                 string decryptStrimg = encodeString.ConvertFromBase64();
@@ -265,11 +275,15 @@ namespace Lorleria
 
                         _bookVersionClient = _bookVersionServer;
                     }
+                    else
+                    {
+                        _bookVersionClient = _bookVersionServer;
+                    }
                },
 
                (req, res) =>
                {
-
+                   _bookVersionClient = _bookVersionServer;
                });
             }
             else
@@ -311,11 +325,15 @@ namespace Lorleria
 
                         _topicVersionClient = _topicVersionServer;
                     }
+                    else
+                    {
+                        _topicVersionClient = _topicVersionServer;
+                    }
                 },
 
                (req, res) =>
                {
-
+                   _topicVersionClient = _topicVersionServer;
                });
             }
             else
@@ -357,11 +375,15 @@ namespace Lorleria
 
                         _seriesVersionClient = _seriesVersionServer;
                     }
+                    else
+                    {
+                        _seriesVersionClient = _seriesVersionServer;
+                    }
                 },
 
                (req, res) =>
                {
-
+                   _seriesVersionClient = _seriesVersionServer;
                });
             }
             else
@@ -398,11 +420,15 @@ namespace Lorleria
 
                         _courseVersionClient = _courseVersionServer;
                     }
+                    else
+                    {
+                        _courseVersionClient = _courseVersionServer;
+                    }
                 },
 
               (req, res) =>
               {
-
+                  _courseVersionClient = _courseVersionServer;
               });
             }
             else
