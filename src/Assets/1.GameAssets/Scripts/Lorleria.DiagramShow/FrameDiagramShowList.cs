@@ -92,7 +92,8 @@ public class FrameDiagramShowList : MonoBehaviour
 		else
 		{
 			idxSelected = 0;
-			curDiagramList[idxSelected].bIsSelected = true;
+			if (curDiagramList.Count > 0)
+				curDiagramList[idxSelected].bIsSelected = true;
 		}
 	}    
 
