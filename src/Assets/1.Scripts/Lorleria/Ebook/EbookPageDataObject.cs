@@ -291,6 +291,7 @@ namespace Lorleria
                                 btnWordBox = objWordBox.AddComponent<Button>();
                             }
 
+                            btnWordBox.onClick.RemoveAllListeners();
                             btnWordBox.onClick.AddListener(() =>
                             {
                                 Debug.Log("wordbox.word " + thisWord);
@@ -632,6 +633,7 @@ namespace Lorleria
                 foreach (RectData _rectData in sentenceBox.rectList)
                 {
                     _rectData.curHeight = _curHeight;
+                    _rectData.curWidth = (_curHeight * orignWidth / (float)orignHeight);
                     if (_rectData.imgBox != null)
                     {
                         _rectData.imgBox.GetComponent<RectTransform>().anchoredPosition = new Vector2(_rectData.posX, _rectData.posY);
