@@ -23,7 +23,7 @@ namespace Lorleria
         IEnumerator CoShowStar(int score, int totalScore) {
             int _starIconTotalCount = starImages.Length; // 스타 개수
             int _totalScore = totalScore;
-            int _scorePerStar = _totalScore / _starIconTotalCount;
+            int _scorePerStar = Mathf.Max(1, _totalScore / _starIconTotalCount);
 
             int _showStarCount = score / _scorePerStar;
             int _leftStarCount = score % _scorePerStar;
