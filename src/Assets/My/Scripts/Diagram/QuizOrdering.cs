@@ -138,7 +138,7 @@ namespace Diagram
 
             if (!bIsInit)
             {
-                CoLoadQuiz(_quizData);
+                StartCoroutine(CoLoadQuiz(_quizData));
                 return;
             }
 
@@ -180,6 +180,8 @@ namespace Diagram
 
             bIsClearQuestion = false;
 
+            _startTime = DateTime.Now;
+
             // 틀린문제 갯수 초기화
             wrongCnt = 0;
 
@@ -199,7 +201,7 @@ namespace Diagram
 
             if (!bIsInit)
             {
-                CoLoadQuiz(_quizData);
+                StartCoroutine(CoLoadQuiz(_quizData));
                 return;
             }
 
