@@ -180,6 +180,7 @@ public class VocabularyScript : MonoBehaviour
             }
         }, (BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse res) =>
         {
+            AppManager.Instance.EnableSpinnerUI(false);
             
         });
     }
@@ -231,8 +232,13 @@ public class VocabularyScript : MonoBehaviour
                     _callback();
                 }
             }
+            else
+            {
+                AppManager.Instance.EnableSpinnerUI(false);
+            }
         }, (BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse res) =>
         {
+            AppManager.Instance.EnableSpinnerUI(false);
 
         });
     }
