@@ -42,6 +42,10 @@ public class CalendarScript : MonoBehaviour
 			{
 				selectedTabIdx = -1;
 				frameScheduleList.GetComponent<ScrollRect>().verticalNormalizedPosition = 1f;
+				foreach (ScheduleItem item in frameScheduleList.items)
+				{
+					UnityEngine.Object.Destroy(item.gameObject);
+				}
 				frameScheduleList.items.Clear();
 			}
 			AppManager.Instance.PlayEffectNoOneShot("sound_study_map_sfx_character_in");
