@@ -227,9 +227,9 @@ public class WordBank : MonoBehaviour
                     
                     if (wordWidth > _minWordWidth)
                     {
-                        isContinue = false;
                         if ((wordWidth * _scaleRate) > _minWordWidth)
                         {
+                            isContinue = false;
                             tempLine += wordWidth * _scaleRate;
                         }
                         else
@@ -245,7 +245,10 @@ public class WordBank : MonoBehaviour
                 }
 
                 if (isContinue)
+                {
+                    _scaleRate += 0.01f;
                     break;
+                }
 
                 if (tempLine > checkWidth)
                     _scaleRate -= 0.01f;
@@ -381,7 +384,7 @@ public class WordBank : MonoBehaviour
                 for (int i = _ctrCurLine.tfWords.Count - 1; i >= 0; i--)
                 {
                     var _tfLastWord = _ctrCurLine.tfWords[i];
-                    _ctrCurLine.tfWords.RemoveAt(_idxRemove);
+                    _ctrCurLine.tfWords.RemoveAt(i);
                     _ctrNextLine.tfWords.Add(_tfLastWord);
                     _tfLastWord.SetParent(_nextLine);
                     _tfLastWord.SetAsFirstSibling();
