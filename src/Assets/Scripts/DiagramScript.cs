@@ -165,6 +165,11 @@ namespace Lorleria
 
 
                     int totalCount = popupDiagramShowList.frameDiagramList.curDiagramList.Count;
+                    if (totalCount == 0)
+                    {
+                        AppManager.Instance.EnableSpinnerUI(false);
+                        return;
+                    }
                     var currentDiagramDao = GetCurDiagramDao(popupDiagramShowList.frameDiagramList.idxSelected);
                     ShowDiagram(popupDiagramShowList.frameDiagramList.idxSelected);
 
@@ -229,10 +234,15 @@ namespace Lorleria
 
                     StartDiagramSettingPart(locale: responseDao.myDiagram.locale, play: responseDao.myDiagram.play);
                 }
+                else
+                {
+                    AppManager.Instance.EnableSpinnerUI(false);
+                }
 
             }, (request, response) =>
             {
                 //CallbackErrorResponse
+                AppManager.Instance.EnableSpinnerUI(false);
             });
         }
 
