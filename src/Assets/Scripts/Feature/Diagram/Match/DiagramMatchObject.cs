@@ -494,8 +494,7 @@ namespace Diagram.Match
 				
 				if (languageMode == EnumTypes.DiagramLanguageMode.EnKr)
 				{
-					if (_item.questionCard.soundBox.objSubLocaleBox == null) continue;
-					if (_item.questionCard.soundBox.textSubLocaleWord == null) continue;
+					if (_item.questionCard.soundBox.objSubLocaleBox != null && _item.questionCard.soundBox.textSubLocaleWord != null)
 					_item.questionCard.soundBox.textSubLocaleWord.text = string.IsNullOrEmpty(listDiagramMatch[i].primary.wordLocale) 
 						? "[ Empty ]" 
 						: listDiagramMatch[i].primary.wordLocale; 
@@ -523,8 +522,7 @@ namespace Diagram.Match
 				
 				if (languageMode == EnumTypes.DiagramLanguageMode.EnKr)
 				{
-					if (_item.exampleCard.soundBox.objSubLocaleBox == null) continue;
-					if (_item.exampleCard.soundBox.textSubLocaleWord == null) continue;
+					if (_item.exampleCard.soundBox.objSubLocaleBox != null && _item.exampleCard.soundBox.textSubLocaleWord != null)
 					_item.exampleCard.soundBox.textSubLocaleWord.text = string.IsNullOrEmpty(listDiagramMatch[i].secondary.wordLocale) 
 						? "[ Empty ]" 
 						: listDiagramMatch[i].secondary.wordLocale;
@@ -601,6 +599,7 @@ namespace Diagram.Match
 				int idx = 0;
 				foreach (MatchItemSet item in matchSet.setItems)
 				{
+					if (idx >= listDiagramMatch.Count) break;
 					yield return new WaitForSeconds(1.0f);
 					
 					for (int i = 0; i < matchSet.setItems.Count; i++)
