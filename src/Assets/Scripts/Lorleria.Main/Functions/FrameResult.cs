@@ -84,6 +84,7 @@ namespace Lorleria.Main
                 textRewardStar.transform.parent.gameObject.SetActive(true);
                 textRewardTrophy.transform.parent.gameObject.SetActive(true);
                 textRewardStar.text = _myHistoryDao.rewardStar.ToString();
+                textRewardTrophy.text = _myHistoryDao.rewardTrophy.ToString();
             }
 
             textRewardStarMission.transform.parent.gameObject.SetActive(_myHistoryDao.missionStar != 0);
