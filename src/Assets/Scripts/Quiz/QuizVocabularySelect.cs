@@ -280,7 +280,7 @@ namespace Diagram
                 item.btnItem.interactable = true;
             }
 
-            StartCoroutine(CoLoadQuiz());
+            thisGO.GetComponent<CanvasGroup>().alpha = 1;
         }
         #endregion
         #region server
