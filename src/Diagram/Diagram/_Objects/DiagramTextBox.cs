@@ -643,7 +643,7 @@ namespace Diagram{
                 return;
 			}
 
-            if ( bIsActive )
+            if ( !bIsActive )
             {
                 textWord.text = "?";
             }
