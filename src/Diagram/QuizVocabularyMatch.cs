@@ -241,6 +241,8 @@ namespace Diagram
 
 
             var _tmpWords = new List<Lorleria.Http.DiagramQuestionDao>();
+            totalItemCnt = _quizData.quizObjects.Count;
+            nextItemCnt = totalItemCnt;
 
             for (var i = 0; i < _quizData.quizObjects.Count; i++)
             {
