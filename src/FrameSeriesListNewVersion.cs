@@ -54,7 +54,7 @@ namespace Lorleria.Common
         private ObjectPool<GameObject> _poolBook;
         private float _widthScrollRect;
         public List<BookItemDao> bookDaoList = new List<BookItemDao>();
-        private float _screenHeight = Screen.height, _screenTopPosY = 5f;
+        private float _screenHeight, _screenTopPosY = 5f;
         private bool _bIsLoadingItem;
 
         public List<SeriesGroupItem> items;
@@ -92,7 +92,7 @@ namespace Lorleria.Common
                 o.transform.SetParent(this.transform);
                 o.SetActive(false);
             },
-            null, true, 10, 50);
+            (o) => Destroy(o), true, 10, 50);
 
             scrollRect = GetComponent<UnityEngine.UI.LoopScrollRect>();
             scrollRect.prefabSource = this;
@@ -100,6 +100,7 @@ namespace Lorleria.Common
 
             _bIsLoadingItem = false;
             _widthScrollRect = tfContent.parent.GetComponent<RectTransform>().rect.width;
+            _screenHeight = Screen.height;
         }
 
         void OnEnable()
