@@ -531,7 +531,7 @@ namespace Lorleria
                         {
                             if (AppManager.Instance.bIsMobilePhone == true)
                             {
-                                objBtnCloseLte.SetActive(false);
+                                objBtnCloseLte.SetActive(true);
                             }
                             objPanelLteOnOff.SetActive(true);
                             PopupManager.Instance.ShowPopup(this, ePopupType.ResponseResultActionStay, authResultDao.msg, (object sender, ePopupTypeResult _result) => {
