@@ -52,8 +52,9 @@ namespace Lorleria.Main
                 return;
             }
 
-            int _columnCnt = topics.Count / _lineItemCnt;
-            if (_lineItemCnt * _columnCnt > topics.Count)
+            int _activeCnt = topics.Where(t => t.gameObject.activeSelf).Count();
+            int _columnCnt = Mathf.Max(1, (_activeCnt + _lineItemCnt - 1) / _lineItemCnt);
+            if (_lineItemCnt * _columnCnt > _activeCnt)
             {
                 gridLayoutGroup.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
                 gridLayoutGroup.constraintCount = _columnCnt;
@@ -77,7 +78,7 @@ namespace Lorleria.Main
         public void SetData(List<TopicDao> _otherBooks)
         {
             int _topicCnt = _otherBooks.Count;
-            if (tfContent.childCount < _topicCnt)
+            if (topics.Count < _topicCnt)
             {
                 int _val = _topicCnt - topics.Count;
                 for (int i = 0; i < _val; i++)
