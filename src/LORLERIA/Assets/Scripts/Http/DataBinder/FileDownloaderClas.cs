@@ -151,8 +151,15 @@ namespace Lorleria.Http
                 Debug.Log("progress: " + this.progress[0]);
                 Debug.Log("progress2: " + progress2[0]);
 
-                Debug.Log("download done");
-                downloadListener.OnDownloadComplete(localPath);
+                if (result != 1)
+                {
+                    DownloadFail(url);
+                }
+                else
+                {
+                    Debug.Log("download done");
+                    downloadListener.OnDownloadComplete(localPath);
+                }
             }
             
             if (webReq != null)
