@@ -298,15 +298,19 @@ namespace Lorleria
         AppManager.Instance.PlayEffectNoOneShot("sound_study_map_sfx_character_in", 0.5f);
         DOVirtual.DelayedCall(3.0f, () =>
         {
-          _intro.SetActive(false);
-          SetQuizTitleInto();
-
-          if(targetQuiz.onStartAction != null)
+          StartCoroutine(CoWaitQuizData(() =>
           {
-            targetQuiz.onStartAction();
-          }
+            _intro.SetActive(false);
+            SetQuizTitleInto();
+
+            if(targetQuiz.onStartAction != null)
+            {
+              targetQuiz.onStartAction();
+            }
+          }));
         });
 
+        curQuizData = null;
         RequestBookQuiz(idxBook);
       }
       else if (AppManager.Instance.bIsPlayDiagram)
@@ -361,15 +365,19 @@ namespace Lorleria
         AppManager.Instance.PlayEffectNoOneShot("sound_study_map_sfx_character_in", 0.5f);
         DOVirtual.DelayedCall(3.0f, () =>
         {
-          _intro.SetActive(false);
-          SetQuizTitleInto();
-
-          if(targetQuiz.onStartAction != null)
+          StartCoroutine(CoWaitQuizData(() =>
           {
-            targetQuiz.onStartAction();
-          }
+            _intro.SetActive(false);
+            SetQuizTitleInto();
+
+            if(targetQuiz.onStartAction != null)
+            {
+              targetQuiz.onStartAction();
+            }
+          }));
         });
 
+        curQuizData = null;
         RequestBookQuiz(idxBook);
       }
     }
@@ -1268,6 +1276,12 @@ namespace Lorleria
       }
     }
 
+    private IEnumerator CoWaitQuizData(Action _onReady)
+    {
+      while (curQuizData == null) yield return null;
+      _onReady();
+    }
+
     private void LoadQuiz(QuizQuestionDao _quizData)
     {
       curQuizData = _quizData;
@@ -1684,15 +1698,19 @@ namespace Lorleria
             AppManager.Instance.PlayEffectNoOneShot("sound_study_map_sfx_character_in", 0.5f);
             DOVirtual.DelayedCall(3.0f, () =>
             {
-              _intro.SetActive(false);
-              SetQuizTitleInto();
-
-              if(targetQuiz.onStartAction != null)
+              StartCoroutine(CoWaitQuizData(() =>
               {
-                targetQuiz.onStartAction();
-              }
+                _intro.SetActive(false);
+                SetQuizTitleInto();
+
+                if(targetQuiz.onStartAction != null)
+                {
+                  targetQuiz.onStartAction();
+                }
+              }));
             });
 
+            curQuizData = null;
             RequestBookQuiz(idxBook);
 
           });
