@@ -264,6 +264,7 @@ namespace Lorleria
             requestDao.read.readIndex = AppManager.Instance.indexBookRead;
             Singleton<Http.RequestManager>.Instance.doPost(Constants.urlBookEnd, requestDao, delegate (HTTPResponse res, Http.ResponseDao responseDao)
             {
+                bIsWaitingResonse = false;
                 Http.ResultDao resultDao = responseDao.result;
                 UnityEngine.Debug.Log($"<color=green>result resultMsg </color> : {resultDao.message}");
                 UnityEngine.Debug.Log($"<color=green>result resultCode</color> : {resultDao.resultCode}");
@@ -297,6 +298,7 @@ namespace Lorleria
 
             Singleton<Http.RequestManager>.Instance.doPost(Constants.urlVocaAdd, requestDao, delegate (HTTPResponse res, Http.ResponseDao responseDao)
             {
+                bIsWaitingResonse = false;
                 Http.ResultDao resultDao = responseDao.result;
                 UnityEngine.Debug.Log($"<color=green>result resultMsg </color> : {resultDao.message}");
                 UnityEngine.Debug.Log($"<color=green>result resultCode</color> : {resultDao.resultCode}");
@@ -326,6 +328,7 @@ namespace Lorleria
 
             Singleton<Http.RequestManager>.Instance.doPost(Constants.urlVocaRemove, requestDao, delegate (HTTPResponse res, Http.ResponseDao responseDao)
             {
+                bIsWaitingResonse = false;
                 Http.ResultDao resultDao = responseDao.result;
                 UnityEngine.Debug.Log($"<color=green>result resultMsg </color> : {resultDao.message}");
                 UnityEngine.Debug.Log($"<color=green>result resultCode</color> : {resultDao.resultCode}");
