@@ -110,6 +110,21 @@ namespace Lorleria.Tests
         }
 
         [Fact]
+        public void AutoPlayTurnedOnAtTheLastSpreadStaysThere()
+        {
+            Open(3);
+            Turn("objBtnNextScreen", "imgPage01/Look");
+            Turn("objBtnNextScreen", "imgPage01/Puddles");
+            Assert.True(WaitFor(() => Shows("Popup/Text  \"You finished the book! Go on to the quiz and diagram?\""), 10), Screen());
+            Assert.Equal("", Do("tap Popup/BtnOne"));
+            Assert.True(WaitFor(() => !Audio.isPlaying, 8));
+            Assert.Equal("", Do("tap objBtnToggleAutoPlayOff"));
+            Engine.Run(1f);
+            Assert.True(Shows("imgPage01/Puddles  [button]"), Screen());
+            Turn("objBtnPrevScreen", "imgPage01/Look");
+        }
+
+        [Fact]
         public void TapWordHearSaveAndRemoveIt()
         {
             var words = Server.Users.First(u => u.id == "kid2").State.words;

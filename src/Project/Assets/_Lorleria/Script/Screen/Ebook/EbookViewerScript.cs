@@ -422,7 +422,7 @@ namespace Lorleria
                         }
                         else
                         {
-                            if (currentPageObjectIndex <= pageObjectTotalCount - 1)
+                            if (currentPageObjectIndex < pageObjectTotalCount - 1)
                             {
                                 currentPageObjectIndex++;
 
@@ -604,7 +604,6 @@ namespace Lorleria
             }
             else
             {
-                currentPageIndex = 0;
                 SetEnableProgressUnit(currentPageIndex);
             }
             Debug.Log("ShowFirstPage bIsCashingBookData " + bIsCashingBookData);
