@@ -312,6 +312,11 @@ namespace Lorleria
                     {
                         AppManager.Instance.EnableSpinnerUI(true);
                         AppManager.Instance.PlayEffect("sound_common_button_default_in");
+                        if (responseDao.exploreMore.booklist.Count == 0)
+                        {
+                            AppManager.Instance.EnableSpinnerUI(false);
+                            return;
+                        }
                         int lastIdx = responseDao.exploreMore.booklist.Count - 1;
                         BookItemDao _ItemBookDao = responseDao.exploreMore.booklist[lastIdx];
                         string _isbn = _ItemBookDao.isbn;
@@ -325,6 +330,10 @@ namespace Lorleria
                             int indexOfTopic = AppManager.Instance.topicList.FindIndex((t) => { return t.name.Equals(_topicName); });
                             AppManager.Instance.indexTopic = indexOfTopic + 1;
                             AppManager.Instance.objDrawer.GetComponent<DrawerScript>().ClickSearch(AppManager.Instance.indexTopic);
+                        }
+                        else
+                        {
+                            AppManager.Instance.EnableSpinnerUI(false);
                         }
                     });
 
