@@ -192,6 +192,8 @@ namespace Lorleria.Tests
             TapText("Honey", "/imgBg");
             TapNext();
             WaitShown("The bee flies to a blue flower.");
+            Assert.Equal("", Do("tap itemTrue/imgBg"));
+            Assert.True(WaitFor(() => Quiz<Diagram.QuizComprehension>().itemFalse.imgBg.GetComponent<UnityEngine.UI.Button>().interactable, 5));
             Assert.Equal("", Do("tap itemFalse/imgBg"));
             TapNext();
             AnswerOrdering();
@@ -199,7 +201,7 @@ namespace Lorleria.Tests
             Assert.True(WaitFor(() => Run(1).ended), Screen());
             var got = Run(1).answers.Skip(Run(1).answers.Count - 10).ToList();   // true/false (9th) resends the comprehension's value
             Assert.Equal(new[] { "bee", "bee", "bee", "bee", "bee", spelt[0], spelt[1], "1", "Ordering Complete" }, got.Where((a, i) => i != 8).Select(a => a.value));
-            Assert.Equal(new[] { 1, 0, 1, 2, 0, 0, 0, 1, 0, 0 }, got.Select(a => a.wrongCount));
+            Assert.Equal(new[] { 1, 0, 1, 2, 0, 0, 0, 1, 1, 0 }, got.Select(a => a.wrongCount));
         }
 
         [Fact]

@@ -375,6 +375,7 @@ namespace Diagram
                 else
                 {
                     AppManager.Instance.PlayEffect("sound_studycommon_sfx_wrong");
+                    wrongCnt++;
                     itemTrue.SetWrong_TrueFalse();
                     DOVirtual.DelayedCall(1.5f, delegate
                     {
@@ -411,6 +412,7 @@ namespace Diagram
                 else
                 {
                     AppManager.Instance.PlayEffect("sound_studycommon_sfx_wrong");
+                    wrongCnt++;
                     itemFalse.SetWrong_TrueFalse();
                     DOVirtual.DelayedCall(1.5f, delegate
                     {
