@@ -162,8 +162,8 @@ namespace Lorleria
             pageObjectTotalCount = pageTotalCount / pageCountOnScreen;
             currentPageObjectIndex = currentPageIndex / pageCountOnScreen;
 
-            StopAllCoroutines();
-            StartCoroutine(CoChangeOrientation());
+            StopCoroutine(nameof(CoChangeOrientation));
+            StartCoroutine(nameof(CoChangeOrientation));
         }
 
         public void SetPortraitMode()
@@ -212,8 +212,8 @@ namespace Lorleria
             pageObjectTotalCount = pageTotalCount / pageCountOnScreen;
             currentPageObjectIndex = currentPageIndex / pageCountOnScreen;
 
-            StopAllCoroutines();
-            StartCoroutine(CoChangeOrientation());
+            StopCoroutine(nameof(CoChangeOrientation));
+            StartCoroutine(nameof(CoChangeOrientation));
         }
         
         IEnumerator CoChangeOrientation()
