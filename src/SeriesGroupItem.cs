@@ -30,10 +30,11 @@ namespace Lorleria.Common
         public SeriesDao seriesDao;
         public List<BookItem> items = new List<BookItem>();
 
-        private float _screenHeight = Screen.height;
+        private float _screenHeight;
         private Transform _thisTf;
         void Awake()
         {
+            _screenHeight = Screen.height;
             _thisTf = transform;
             items.Clear();
             for (var i = 0; i < tfContent.childCount; i++)
