@@ -444,7 +444,7 @@ namespace Lorleria.DiagramShow
                             int _cnt = 0;
                             foreach(DiagramDao item in editDiagramList)
                             {
-                                if(item.topicName == diagramDao.topicName) _cnt++;
+                                if(item.topicName == diagramDao.topicName && !item.bIsTopicType && !item.bIsSelected) _cnt++;
                             }
 
                             if(GetEnableBookCount() + _cnt > Constants.maxCntDiagramShowListEdit)
