@@ -160,6 +160,9 @@ namespace Lorleria
             // 페이지별 세팅.
             pageCountOnScreen = 2;
             pageObjectTotalCount = pageTotalCount / pageCountOnScreen;
+            if(pageTotalCount%pageCountOnScreen != 0) {
+                pageObjectTotalCount++;
+            }
             currentPageObjectIndex = currentPageIndex / pageCountOnScreen;
 
             StopCoroutine(nameof(CoChangeOrientation));
@@ -306,6 +309,7 @@ namespace Lorleria
 
             RequestManager.Instance.doPost(Constants.urlBookResult, request, (BestHTTP.HTTPResponse res, ResponseDao responseDao) =>
             {
+                bIsWaitingResonse = false;
                 var resultDao = responseDao.result;
                 Debug.Log("<color=green>result resultMsg </color> : " + resultDao.message);
                 Debug.Log("<color=green>result resultCode</color> : " + resultDao.resultCode);
