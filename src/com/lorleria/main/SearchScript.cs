@@ -39,7 +39,7 @@ public class SearchScript : MonoBehaviour
     private List<SeriesDao> _tempSeriesList = new List<SeriesDao>();
     private List<BookItemDao> _tempBookList = new List<BookItemDao>();
 
-    private float _screenHeight = Screen.height;
+    private float _screenHeight;
 
     private string _courseName;
 

@@ -34,7 +34,7 @@ public class CourseScript : MonoBehaviour
     private List<CourseListDao> courseList = new List<CourseListDao>();
 
     private bool bIsAddLoading;
-    private float screenHeight = Screen.height;
+    private float screenHeight;
     [SerializeField] private bool bIsBookLoading = true;
     [SerializeField] private List<BookItemDao> curBooks = new List<BookItemDao>();
     private int startBookIdx;
