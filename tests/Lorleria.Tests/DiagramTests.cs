@@ -1,4 +1,4 @@
-// Diagram after the quiz (issue 8): DiagramObject, the sentence boxes, the match type and the settings popup of
+// Diagram after the quiz: DiagramObject, the sentence boxes, the match type and the settings popup of
 // BookQuizDiagramScript, driven through the Player and the server replacement.
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Lorleria.Tests
 {
-    // Issue 6: the ebook viewer (read, listen, words, book end, result, view, teacher tools).
+    // The ebook viewer (read, listen, words, book end, result, view, teacher tools).
     public class EbookTests : AppFixture
     {
         static EbookViewerScript V => AppManager.Instance.eBookViewerScript;

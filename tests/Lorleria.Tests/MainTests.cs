@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Lorleria.Tests
 {
-    // Issue 4: Main dashboard, book detail popup, like, download, hand-over to the viewer / quiz.
+    // Main dashboard, book detail popup, like, download, hand-over to the viewer / quiz.
     public class MainTests : AppFixture
     {
         bool Shows(string text) => Screen().Contains(text);

@@ -1,4 +1,4 @@
-// Issue 9: My Diagram and My Vocabulary (panels of the Course screen) and Settings, driven as a user would.
+// My Diagram and My Vocabulary (panels of the Course screen) and Settings, driven as a user would.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Quiz screen (issue 7): BookQuizDiagramScript and the quiz scripts, driven through the Player and the server replacement.
+// Quiz screen: BookQuizDiagramScript and the quiz scripts, driven through the Player and the server replacement.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 
 namespace Lorleria.Tests
 {
-    // Issue 5: Search, Collection and Course screens, reached from the side menu as kid2 (Pogo ticket; book 1 done and liked, book 2 begun).
+    // Search, Collection and Course screens, reached from the side menu as kid2 (Pogo ticket; book 1 done and liked, book 2 begun).
     public class SearchCollectionCourseTests : AppFixture
     {
         static AppManager App => AppManager.Instance;
@@ -111,7 +111,7 @@ namespace Lorleria.Tests
             Assert.Equal("", Do("call DrawerScript.ClickSearch 0"));
             s = Shows("All Topics", eScreenType.BookSearch);
             Assert.Equal("", Do("tap " + Card(s, "Seeds Grow Up")));
-            // hand-over to the book-detail popup (issue 4)
+            // hand-over to the book-detail popup
             Assert.True(App.objPopupBookDetail.activeSelf);
             Assert.Equal(2, App.selectedBookItemDao.idx);
             Shows("bookDetail/textBookName  \"Seeds Grow Up\"");
@@ -175,7 +175,7 @@ namespace Lorleria.Tests
             Assert.Equal(0, Server.Users.First(u => u.id == "kid2").State.books[1].like);
             Assert.Contains("frameTabBtnSorting/tabBtns_3/textTotalCnt_0  \"0\"", Screen());
 
-            // tap the sub-tab again: all books; a book's Download hands over to the download popup (issue 4)
+            // tap the sub-tab again: all books; a book's Download hands over to the download popup
             Do("tap frameTabBtnSorting/tabBtns_2");
             s = Screen();
             Assert.True(Marked(s, "Rain and Sun", "objBtnDownload"), s);

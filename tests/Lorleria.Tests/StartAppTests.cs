@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Lorleria.Tests
 {
-    // Issue 3 "Start the app": Loading, Login, topics of interest, the side menu.
+    // Start the app: Loading, Login, topics of interest, the side menu.
     public class StartAppTests : AppFixture
     {
         static AppManager App => AppManager.Instance;
