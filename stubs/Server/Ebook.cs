@@ -25,7 +25,7 @@ namespace Lorleria.Server
     {
         Dictionary<int, List<string>> translations;
 
-        partial void MapPart2()
+        partial void MapStudy()
         {
             translations = Load<Dictionary<int, List<string>>>("ebook.json") ?? new Dictionary<int, List<string>>();
             MapEbook();

@@ -8,7 +8,7 @@
 //  State : per-user state (State.cs, partial classes; user.State, user.State.Book(idx) to change a book's progress).
 //    Catalog lists: Books, Topics, SeriesList, Courses, Users. BookJson(book, user) builds the client's BookItemDao
 //    (BookDecorators add fields); PageSeconds/WordSpan give page audio timing; Png/Mp3 make media; Url(path) is absolute.
-//  Other parts map their endpoints in `partial void MapPart2()` (own files) and may read their own data files with Load<T>.
+//  Other parts map their endpoints in `partial void MapStudy()` (own files) and may read their own data files with Load<T>.
 //  Handlers run one at a time (lock), so state needs no more locking.
 using System;
 using System.Collections.Generic;
@@ -68,10 +68,10 @@ namespace Lorleria.Server
             MapStart();
             MapHome();
             MapBookFiles();
-            MapPart2();
+            MapStudy();
         }
 
-        partial void MapPart2();
+        partial void MapStudy();
 
         /// <summary>Reads data/<name> (JSON, comments allowed); default(T) when the file is missing.</summary>
         public T Load<T>(string name)
