@@ -310,7 +310,6 @@ namespace Lorleria
           }));
         });
 
-        curQuizData = null;
         RequestBookQuiz(idxBook);
       }
       else if (AppManager.Instance.bIsPlayDiagram)
@@ -377,7 +376,6 @@ namespace Lorleria
           }));
         });
 
-        curQuizData = null;
         RequestBookQuiz(idxBook);
       }
     }
@@ -1379,6 +1377,7 @@ namespace Lorleria
     // Quiz API part
     private void RequestBookQuiz(int _idxBook)
     {
+      curQuizData = null;
       RequestDao requestDao = new RequestDao();
       requestDao.accessKey = RequestManager.Instance.responseLoginDao.account.accessKey;
       requestDao.bookIndex = _idxBook;
@@ -1710,7 +1709,6 @@ namespace Lorleria
               }));
             });
 
-            curQuizData = null;
             RequestBookQuiz(idxBook);
 
           });

@@ -316,8 +316,6 @@ namespace Lorleria
 
                 if (ResultDao.IsSucess(resultDao))
                 {
-                    bIsWaitingResonse = false;
-
                     AppManager.Instance.EnableSpinnerUI(false);
 
                     objEbook.SetActive(false);

@@ -271,7 +271,6 @@ namespace Lorleria
 
                 if (Http.ResultDao.IsSucess(resultDao))
                 {
-                    bIsWaitingResonse = false;
                     if (_callback != null)
                         _callback();
                 }
@@ -304,8 +303,6 @@ namespace Lorleria
                 UnityEngine.Debug.Log($"<color=green>result resultCode</color> : {resultDao.resultCode}");
                 if (Http.ResultDao.IsSucess(resultDao))
                 {
-                    bIsWaitingResonse = false;
-
                     if (_callback != null)
                         _callback(res, responseDao);
                 }
@@ -335,7 +332,6 @@ namespace Lorleria
 
                 if (Http.ResultDao.IsSucess(resultDao))
                 {
-                    bIsWaitingResonse = false;
                     if (_callback != null)
                         _callback();
                 }

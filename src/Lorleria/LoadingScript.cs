@@ -272,13 +272,8 @@ namespace Lorleria
                         string _strBookData = LitJson.JsonMapper.ToJson(AppManager.Instance.bookList);
                         File.WriteAllText(_pathBookData, _strBookData);
                         PlayerPrefs.SetInt("ResourceVersion_BookList", _bookVersionServer);
-
-                        _bookVersionClient = _bookVersionServer;
                     }
-                    else
-                    {
-                        _bookVersionClient = _bookVersionServer;
-                    }
+                    _bookVersionClient = _bookVersionServer;
                },
 
                (req, res) =>
@@ -322,13 +317,8 @@ namespace Lorleria
                         string _strTopicData = LitJson.JsonMapper.ToJson(AppManager.Instance.topicList);
                         File.WriteAllText(_pathTopicData, _strTopicData);
                         PlayerPrefs.SetInt("ResourceVersion_TopicList", _topicVersionServer);
-
-                        _topicVersionClient = _topicVersionServer;
                     }
-                    else
-                    {
-                        _topicVersionClient = _topicVersionServer;
-                    }
+                    _topicVersionClient = _topicVersionServer;
                 },
 
                (req, res) =>
@@ -372,13 +362,8 @@ namespace Lorleria
                         string _strSeriesData = LitJson.JsonMapper.ToJson(AppManager.Instance.seriesList);
                         File.WriteAllText(_pathSeriesData, _strSeriesData);
                         PlayerPrefs.SetInt("ResourceVersion_SeriesList", _seriesVersionServer);
-
-                        _seriesVersionClient = _seriesVersionServer;
                     }
-                    else
-                    {
-                        _seriesVersionClient = _seriesVersionServer;
-                    }
+                    _seriesVersionClient = _seriesVersionServer;
                 },
 
                (req, res) =>
@@ -417,13 +402,8 @@ namespace Lorleria
                         string _strSeriesData = LitJson.JsonMapper.ToJson(AppManager.Instance.courseList);
                         File.WriteAllText(_pathCourseData, _strSeriesData);
                         PlayerPrefs.SetInt("ResourceVersion_CourseList", _courseVersionServer);
-
-                        _courseVersionClient = _courseVersionServer;
                     }
-                    else
-                    {
-                        _courseVersionClient = _courseVersionServer;
-                    }
+                    _courseVersionClient = _courseVersionServer;
                 },
 
               (req, res) =>
