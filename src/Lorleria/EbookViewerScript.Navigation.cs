@@ -736,8 +736,8 @@ namespace Lorleria
                         {
                             for (int i = 0; i < curPageObj.imgPage02.transform.childCount; i++)
                             {
-                                if (curPageObj.imgPage02.transform.GetChild(i).GetComponent<Texture2D>() != null)
-                                    DestroyImmediate(curPageObj.imgPage02.transform.GetChild(i).GetComponent<Texture2D>(), true);
+                                if (curPageObj.imgPage02.transform.GetChild(i).GetComponent<RawImage>() != null)
+                                    DestroyImmediate(curPageObj.imgPage02.transform.GetChild(i).GetComponent<RawImage>(), true);
                             }
                             for (int i = curPageObj.imgPage02.transform.childCount - 1; i >= 0; --i)
                             {

@@ -483,9 +483,9 @@ namespace Lorleria
             {
                 for (int i = 0; i < curPageObj.imgPage01.transform.childCount; i++)
                 {
-                    if (curPageObj.imgPage01.transform.GetChild(i).GetComponent<Texture2D>() != null)
+                    if (curPageObj.imgPage01.transform.GetChild(i).GetComponent<RawImage>() != null)
                     {
-                        DestroyImmediate(curPageObj.imgPage01.transform.GetChild(i).GetComponent<Texture2D>(), true);
+                        DestroyImmediate(curPageObj.imgPage01.transform.GetChild(i).GetComponent<RawImage>(), true);
                     }
                 }
 
@@ -624,9 +624,9 @@ namespace Lorleria
             {
                 for (int i = 0; i < curPageObj.imgPage02.transform.childCount; i++)
                 {
-                    if (curPageObj.imgPage02.transform.GetChild(i).GetComponent<Texture2D>() != null)
+                    if (curPageObj.imgPage02.transform.GetChild(i).GetComponent<RawImage>() != null)
                     {
-                        DestroyImmediate(curPageObj.imgPage02.transform.GetChild(i).GetComponent<Texture2D>(), true);
+                        DestroyImmediate(curPageObj.imgPage02.transform.GetChild(i).GetComponent<RawImage>(), true);
                     }
                 }
 

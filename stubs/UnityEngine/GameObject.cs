@@ -49,6 +49,8 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
+            if (!typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsInterface)   // as Unity does
+                throw new ArgumentException($"GetComponent requires that the requested component '{typeof(T).Name}' derives from MonoBehaviour or Component or is an interface.");
             foreach (var c in comps) if (c is T t) return t;
             if (blank && typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract) return (T)(object)AddComponent(typeof(T));
             return default;
