@@ -450,6 +450,8 @@ namespace Diagram
 
         public IEnumerator CoLoadNextQuizList()
         {
+            wrongCnt = 0;
+
             #region 정답 지정
 
             string _answer = quizDataQuestionList[curQuizDataitemIdx].word;

@@ -430,6 +430,7 @@ namespace Diagram
 
 		public IEnumerator CoLoadNextQuizList()
 		{
+			this.wrongCnt = 0;
 			this.objBtnSound.GetComponent<Button>().interactable = false;
 			this.bIsLockInput = true;
 			this.thisGO.GetComponent<CanvasGroup>().alpha = 1f;

@@ -43,7 +43,7 @@ namespace Lorleria.Tests
                     Post(Constants.urlBookStemQuizAnswer, new RequestDao { quiz = new RequestBookQuizDao { quizIndex = run, questionIndex = qs[n].idx, itemIndex = i.idx, value = i.word } });
         }
 
-        Study Run(int book) => Server.Users.Find(u => u.id == "kid2").State.runs.FindLast(r => r.quiz && r.book == book);
+        Study Run(int book, string user = "kid2") => Server.Users.Find(u => u.id == user).State.runs.FindLast(r => r.quiz && r.book == book);
 
         T Quiz<T>() where T : Component => AppManager.Instance.GetUIView(eScreenType.BookQuizDiagram).GetComponentInChildren<T>();
 
@@ -202,6 +202,44 @@ namespace Lorleria.Tests
             var got = Run(1).answers.Skip(Run(1).answers.Count - 10).ToList();   // true/false (9th) resends the comprehension's value
             Assert.Equal(new[] { "bee", "bee", "bee", "bee", "bee", spelt[0], spelt[1], "1", "Ordering Complete" }, got.Where((a, i) => i != 8).Select(a => a.value));
             Assert.Equal(new[] { 1, 0, 1, 2, 0, 0, 0, 1, 1, 0 }, got.Select(a => a.wrongCount));
+        }
+
+        [Fact]
+        public void AWrongPickCountsForItsOwnWordOnly()
+        {
+            LoginAs("teacher", "teach1234");
+            // select a word (book 5) and sound (book 6) ask four words: a wrong pick on the first, none on the second
+            foreach (var (book, direction) in new[] { (5, "Choose the right word."), (6, "Listen and choose the word.") })
+            {
+                OpenQuiz(book);
+                WaitShown(direction);
+                for (int word = 0; word < 2; word++)
+                {
+                    if (book == 5)
+                    {
+                        if (word == 0) Tap(Select().items.First(i => !i.bIsCorrect).btnItem);
+                        Tap(Select().items.First(i => i.bIsCorrect).btnItem);
+                    }
+                    else
+                    {
+                        var sound = Quiz<Diagram.QuizVocabularySound>();
+                        Assert.True(WaitFor(() => !Locked()), Screen());
+                        var wrong = sound.sentences.First(i => i.gameObject.activeSelf && !i.bIsCorrect).imgBg.GetComponent<UnityEngine.UI.Button>();
+                        if (word == 0) { Tap(wrong); Assert.True(WaitFor(() => wrong.interactable, 5), Screen()); }
+                        Tap(sound.sentences.First(i => i.bIsCorrect).imgBg);
+                    }
+                    Assert.True(WaitFor(() => Run(book, "teacher").answers.Count == word + 1), Screen());
+                    if (word == 0)
+                    {
+                        Assert.True(WaitFor(() => Screen().Contains("BookQuizDiagramScript/btnNextSub  [button]"), 15), Screen());
+                        Assert.Equal("", Do("tap BookQuizDiagramScript/btnNextSub"));
+                    }
+                }
+                Assert.Equal(new[] { 1, 0 }, Run(book, "teacher").answers.Select(a => a.wrongCount));
+                Assert.Equal("", Do("call BookQuizDiagramScript.ClickBackBtn"));
+                Assert.Equal("", Do("tap Popup/BtnTwo"));
+                Assert.True(WaitFor(() => AppManager.Instance.curScreen == eScreenType.Main), Screen());
+            }
         }
 
         [Fact]
