@@ -199,6 +199,8 @@ namespace Diagram
                 textDirection.text = "";
             }
 
+            _directionAudioPath = "";
+
             if (!bIsInit)
             {
                 StartCoroutine(CoLoadQuiz(_quizData));
